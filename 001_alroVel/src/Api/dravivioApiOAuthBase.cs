@@ -1,5 +1,4 @@
 using alroVel;
-using alroVel.Messaging;
 using Newtonsoft.Json.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;

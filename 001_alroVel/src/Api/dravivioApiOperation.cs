@@ -1,10 +1,8 @@
-using alroVel.Localisation;
 using alroVel.User;
 using Newtonsoft.Json.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Security.Cryptography.X509Certificates;
-using alroVel.Server;
 using Microsoft.Win32;
 
 namespace alroVel.Api

@@ -1,6 +1,5 @@
 using alroVel;
 using alroVel.IO;
-using alroVel.Messaging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -1,5 +1,4 @@
 using alroVel.IO;
-using alroVel.Server;
 using Microsoft.Win32;
 using System;
 using System.Linq;

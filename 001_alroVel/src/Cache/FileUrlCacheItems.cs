@@ -1,5 +1,4 @@
 using alroVel.Api;
-using alroVel.Collections;
 using alroVel.Threading;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using alroVel.Cache;
 using alroVel.IO;
-using alroVel.Collections;
 
 namespace alroVel.Cache
 {

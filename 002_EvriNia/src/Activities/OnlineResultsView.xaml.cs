@@ -2,9 +2,7 @@ using EvriNia.Routes;
 using System.Windows;
 using System.Windows.Controls;
 using alroVel;
-using alroVel.Os;
 using log4net;
-using alroVel.PacketSender;
 
 namespace EvriNia.Activities
 {

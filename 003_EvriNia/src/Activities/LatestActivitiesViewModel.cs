@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading;
 using Caliburn.Micro;
-using CommonPreview.Messages;
 using alroVel;
 using alroVel.Activity;
 using alroVel.Training;

@@ -1,6 +1,5 @@
 using alroVel.Device.Command;
 using alroVel.Device.Controller;
-using alroVel.Tools;
 using System;
 
 namespace alroVel.Device.BLE

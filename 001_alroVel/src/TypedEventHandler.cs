@@ -1,0 +1,4 @@
+namespace alroVel
+{
+    public delegate void TypedEventHandler<TSender, TArgs>(TSender sender, TArgs args);
+}

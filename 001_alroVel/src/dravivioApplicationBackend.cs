@@ -1,0 +1,19 @@
+namespace alroVel
+{
+    /// <summary>
+    /// The application's core: owns the logged user and the managers. The program creates one at
+    /// its start.
+    /// </summary>
+    public class dravivioApplicationBackend
+    {
+        /// <summary>
+        /// The instance created last, for code that has no container at hand.
+        /// </summary>
+        public static dravivioApplicationBackend LastInstance { get; private set; }
+
+        public dravivioApplicationBackend()
+        {
+            LastInstance = this;
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Windows;
+using Caliburn.Micro;
+using alroVel;
+using EvriNia.Main;
+using log4net.Appender;
+using log4net.Config;
+using log4net.Layout;
+
+namespace EvriNia
+{
+    /// <summary>
+    /// The program's start: the container with the core and the managers, the log, the main window.
+    /// </summary>
+    public partial class App : Application
+    {
+        private readonly SimpleContainer container = new SimpleContainer();
+
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            base.OnStartup(e);
+
+            string dataDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "EvriNia");
+            Directory.CreateDirectory(dataDir);
+            ConfigureLog(Path.Combine(dataDir, "EvriNia.log"));
+
+            PlatformProvider.Current = new XamlPlatformProvider();
+            container.Instance(container);
+            container.Singleton<IEventAggregator, EventAggregator>();
+            container.Instance(new dravivioApplicationBackend());
+            container.Singleton<MenuViewModel>();
+            container.Singleton<ShellViewModel>();
+            IoC.GetInstance = container.GetInstance;
+            IoC.GetAllInstances = container.GetAllInstances;
+            IoC.BuildUp = container.BuildUp;
+
+            ShellView shell = new ShellView();
+            ViewModelBinder.Bind(container.GetInstance<ShellViewModel>(), shell, null);
+            MainWindow = shell;
+            shell.Show();
+        }
+
+        private static void ConfigureLog(string logFile)
+        {
+            PatternLayout layout = new PatternLayout("%date [%thread] %-5level %logger - %message%newline%exception");
+            layout.ActivateOptions();
+            FileAppender appender = new FileAppender { File = logFile, AppendToFile = true, Layout = layout };
+            appender.ActivateOptions();
+            BasicConfigurator.Configure(log4net.LogManager.GetRepository(Assembly.GetEntryAssembly()), appender);
+        }
+    }
+}

@@ -1,0 +1,75 @@
+using System.Windows;
+using Caliburn.Micro;
+
+namespace EvriNia.Main
+{
+    /// <summary>
+    /// The main window: the menu beside the content that MainNavigateMessage shows, a busy
+    /// indicator and a notification text.
+    /// </summary>
+    public class ShellViewModel : PropertyChangedBase, IHandle<MainNavigateMessage>, IHandle<MainProgressMessage>, IHandle<NotificationMessage>
+    {
+        private FrameworkElement _activeContent;
+        private bool _isBusy;
+        private NotificationMessage _notification;
+
+        public ShellViewModel(IEventAggregator messenger, MenuViewModel menu)
+        {
+            Menu = menu;
+            messenger.SubscribeOnUIThread(this);
+        }
+
+        public MenuViewModel Menu { get; private set; }
+
+        public FrameworkElement ActiveContent
+        {
+            get { return _activeContent; }
+            private set
+            {
+                _activeContent = value;
+                NotifyOfPropertyChange("ActiveContent");
+            }
+        }
+
+        public bool IsBusy
+        {
+            get { return _isBusy; }
+            private set
+            {
+                _isBusy = value;
+                NotifyOfPropertyChange("IsBusy");
+            }
+        }
+
+        public string NotificationText
+        {
+            get { return _notification?.Text; }
+        }
+
+        private void ShowNotification(NotificationMessage notification)
+        {
+            _notification = notification;
+            NotifyOfPropertyChange("NotificationText");
+        }
+
+        public void Handle(MainNavigateMessage message)
+        {
+            ActiveContent = message.Content;
+            if (_notification != null && _notification.Flag)
+                ShowNotification(null);
+        }
+
+        public void Handle(MainProgressMessage message)
+        {
+            IsBusy = message.IsBusy;
+        }
+
+        public void Handle(NotificationMessage message)
+        {
+            if (message.Type != NotificationMessage.NotificationType.Hide)
+                ShowNotification(message);
+            else if (!message.Flag || (_notification != null && _notification.Source == message.Source))
+                ShowNotification(null);
+        }
+    }
+}
