@@ -15,5 +15,10 @@ namespace alroVel
         {
             LastInstance = this;
         }
+
+        /// <summary>
+        /// The trainer catalog.
+        /// </summary>
+        public Device.Trainer.dravivioTrainerManager TrainerManager { get; } = new Device.Trainer.dravivioTrainerManager();
     }
 }

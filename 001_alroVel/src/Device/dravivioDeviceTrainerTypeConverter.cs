@@ -60,7 +60,7 @@ namespace alroVel.Device
         /// the trainer catalog, so changing one re-targets stored user trainers. Unlisted values
         /// fall through to 0.
         /// </summary>
-        int ConvertToId(dravivioDeviceTrainerType oldType)
+        internal static int ConvertToId(dravivioDeviceTrainerType oldType)
         {
             switch (oldType)
             {
@@ -84,19 +84,19 @@ namespace alroVel.Device
                 case dravivioDeviceTrainerType.KETTLER: return 80;
                 case dravivioDeviceTrainerType.SRM_TRAINER: return 78;
                 case dravivioDeviceTrainerType.Cyclus2: return 15;
-                case dravivioDeviceTrainerType.TalroDor_Magneto: return 50;
-                case dravivioDeviceTrainerType.TalroDor_Fluid2: return 49;
-                case dravivioDeviceTrainerType.TalroDor_Wind: return 48;
-                case dravivioDeviceTrainerType.Talrodor_MAG_L1: return 59;
-                case dravivioDeviceTrainerType.Talrodor_MAG_L2: return 60;
-                case dravivioDeviceTrainerType.Talrodor_MAG_L3: return 61;
-                case dravivioDeviceTrainerType.Talrodor_MAG_L4: return 62;
-                case dravivioDeviceTrainerType.Talrodor_MAG_L5: return 63;
-                case dravivioDeviceTrainerType.Talrodor_JetFluid: return 64;
-                case dravivioDeviceTrainerType.Talrodor_SuperMagneto_Spin: return 69;
-                case dravivioDeviceTrainerType.Talrodor_SuperMagneto_Road: return 68;
-                case dravivioDeviceTrainerType.Talrodor_SuperMagneto_Interval: return 66;
-                case dravivioDeviceTrainerType.Talrodor_SuperMagneto_Mountain: return 67;
+                case dravivioDeviceTrainerType.CycleOps_Magneto: return 50;
+                case dravivioDeviceTrainerType.CycleOps_Fluid2: return 49;
+                case dravivioDeviceTrainerType.CycleOps_Wind: return 48;
+                case dravivioDeviceTrainerType.Cycleops_MAG_L1: return 59;
+                case dravivioDeviceTrainerType.Cycleops_MAG_L2: return 60;
+                case dravivioDeviceTrainerType.Cycleops_MAG_L3: return 61;
+                case dravivioDeviceTrainerType.Cycleops_MAG_L4: return 62;
+                case dravivioDeviceTrainerType.Cycleops_MAG_L5: return 63;
+                case dravivioDeviceTrainerType.Cycleops_JetFluid: return 64;
+                case dravivioDeviceTrainerType.Cycleops_SuperMagneto_Spin: return 69;
+                case dravivioDeviceTrainerType.Cycleops_SuperMagneto_Road: return 68;
+                case dravivioDeviceTrainerType.Cycleops_SuperMagneto_Interval: return 66;
+                case dravivioDeviceTrainerType.Cycleops_SuperMagneto_Mountain: return 67;
                 case dravivioDeviceTrainerType.Kinetic_Cyclone: return 21;
                 case dravivioDeviceTrainerType.Kinetic_Road_Machine: return 29;
                 case dravivioDeviceTrainerType.Kinetic_RockAndRoll: return 30;

@@ -54,6 +54,7 @@ namespace alroVel.Device.BLE
                     break;
                 case dravivioDeviceCommandType.SetDislaySpeed:
                     displaySpeed = (float)cmd.Parameter;
+                    FinishCommandWithResult(cmd, new dravivioDeviceCommandResult(true));
                     break;
                 case dravivioDeviceCommandType.SetSlope: return false;
                 case dravivioDeviceCommandType.GetResistanceControlType:

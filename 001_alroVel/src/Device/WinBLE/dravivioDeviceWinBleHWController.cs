@@ -201,7 +201,8 @@ namespace alroVel.Device.WinBLE
                         info = new dravivioDeviceWinBleInfo()
                         {
                             DeviceID = new dravivioDeviceID() { IDValue = devID },
-                            DeviceName = devName
+                            DeviceName = devName,
+                            Name = devName
                         };
                         infos.Add(devID, info);
                     }

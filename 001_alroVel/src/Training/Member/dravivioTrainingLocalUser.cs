@@ -306,7 +306,7 @@ namespace alroVel.Training.Member
             {
                 dravivioIDeviceRemoteControl remControl = device.RemoteControl;
                 if (remControl != null)
-                    remControl.OnRemoteControlAction += remControl_onRemoteControlAction;
+                    remControl.onRemoteControlAction += remControl_onRemoteControlAction;
             }
         }
 
@@ -418,7 +418,7 @@ namespace alroVel.Training.Member
             {
                 dravivioIDeviceRemoteControl remControl = device.RemoteControl;
                 if (remControl != null)
-                    remControl.OnRemoteControlAction += remControl_onRemoteControlAction;
+                    remControl.onRemoteControlAction += remControl_onRemoteControlAction;
             }
         }
 
@@ -589,7 +589,7 @@ namespace alroVel.Training.Member
                 {
                     dravivioIDeviceRemoteControl remControl = device.RemoteControl;
                     if (remControl != null)
-                        remControl.OnRemoteControlAction -= remControl_onRemoteControlAction;
+                        remControl.onRemoteControlAction -= remControl_onRemoteControlAction;
                 }
             }
 		}

@@ -1,0 +1,86 @@
+using System;
+using alroVel.Device.Command;
+using alroVel.Device.Settings;
+using alroVel.Threading;
+
+namespace alroVel.Device.Mock
+{
+    /// <summary>
+    /// The program's simulated trainer, so rides run without hardware. Holding a target power it
+    /// yields that power; simulating a slope it yields the rider's power (the info's Power). Speed
+    /// follows from power, slope and the weights of rider and bike; cadence is steady while
+    /// pedalling. The values are recorded once a second and after each command.
+    /// </summary>
+    public class dravivioDeviceMock : dravivioDevice, IDisposable
+    {
+        private const int DEFAULT_RIDER_POWER = 150;
+        private const double CADENCE = 85, GRAVITY = 9.81, ROLLING_RESISTANCE = 0.004, AIR_DRAG = 0.5 * 1.2 * 0.4;
+        private int targetPower = 100;
+        private float slope;
+        private bool slopeMode;
+        private readonly OneTickTimer timer;
+
+        public dravivioDeviceMock(dravivioDeviceMockInfo info)
+        {
+            DeviceInfo = info;
+            supportedCommands = new[] { dravivioDeviceCommandType.SetPower, dravivioDeviceCommandType.SetSlope,
+                dravivioDeviceCommandType.GetResistanceControlType, dravivioDeviceCommandType.SetResistanceControlType };
+            SetConnectionStatus(dravivioDeviceConnectionStatus.Connected);
+            timer = new OneTickTimer(state => Simulate(), 1000);
+            timer.Start(0);
+        }
+
+        public override bool StartCommand(dravivioDeviceCommand cmd)
+        {
+            switch (cmd.CommandType)
+            {
+                case dravivioDeviceCommandType.SetPower: targetPower = (int)cmd.Parameter; break;
+                case dravivioDeviceCommandType.SetSlope: slope = (float)cmd.Parameter; break;
+                case dravivioDeviceCommandType.SetResistanceControlType: slopeMode = (dravivioDeviceTrainerControlMode)cmd.Parameter == dravivioDeviceTrainerControlMode.SlopeControl; break;
+                case dravivioDeviceCommandType.GetResistanceControlType:
+                    FinishCommandWithResult(cmd, new dravivioDeviceCommandResult<dravivioDeviceTrainerControlMode>(true, slopeMode ? dravivioDeviceTrainerControlMode.SlopeControl : dravivioDeviceTrainerControlMode.PowerControl));
+                    return true;
+                default: return base.StartCommand(cmd);
+            }
+            FinishCommandWithResult(cmd, new dravivioDeviceCommandResult(true));
+            Simulate();
+            return true;
+        }
+
+        private void Simulate()
+        {
+            int riderPower = ((dravivioDeviceMockInfo)DeviceInfo).Power;
+            double power = slopeMode ? (riderPower >= 0 ? riderPower : DEFAULT_RIDER_POWER) : targetPower;
+            RecordValue(dravivioAttribute.Power, power, 0);
+            RecordValue(dravivioAttribute.Speed, Speed(power, slopeMode ? slope : 0), 0);
+            RecordValue(dravivioAttribute.Cadence, power > 0 ? CADENCE : 0, 0);
+        }
+
+        /// <summary>
+        /// The speed in m/s at which power covers rolling, climbing and air resistance (found by
+        /// bisection).
+        /// </summary>
+        private double Speed(double power, double slopePercent)
+        {
+            dravivioDeviceUserDefinedEnvironment environment = Settings as dravivioDeviceUserDefinedEnvironment;
+            double mass = environment != null ? environment.User.Weight + environment.Bike.Weight : 85;
+            double angle = Math.Atan(slopePercent / 100);
+            double force = mass * GRAVITY * (ROLLING_RESISTANCE * Math.Cos(angle) + Math.Sin(angle));
+            double low = 0, high = 30;
+            for (int i = 0; i < 40; i++)
+            {
+                double v = (low + high) / 2;
+                if (AIR_DRAG * v * v * v + force * v < power)
+                    low = v;
+                else
+                    high = v;
+            }
+            return low;
+        }
+
+        public void Dispose()
+        {
+            timer.Dispose();
+        }
+    }
+}
