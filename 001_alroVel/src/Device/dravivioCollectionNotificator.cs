@@ -16,7 +16,8 @@ namespace alroVel.Device
 
         public virtual void Add(T item)
         {
-            Insert(items.Count, item);
+            items.Add(item);
+            ItemAdded?.Invoke(item, EventArgs.Empty);
         }
 
         public virtual void Insert(int index, T item)
