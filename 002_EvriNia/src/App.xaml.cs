@@ -33,7 +33,7 @@ namespace EvriNia
             container.Singleton<MenuViewModel>();
             container.Singleton<ShellViewModel>();
             IoC.GetInstance = container.GetInstance;
-            IoC.GetAllInstances = container.GetAllInstances;
+            IoC.GetAllInstances = service => container.GetAllInstances(service, null);
             IoC.BuildUp = container.BuildUp;
 
             ShellView shell = new ShellView();
