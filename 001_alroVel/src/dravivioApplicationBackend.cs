@@ -1,3 +1,5 @@
+using System.IO;
+
 namespace alroVel
 {
     /// <summary>
@@ -14,6 +16,14 @@ namespace alroVel
         public dravivioApplicationBackend()
         {
             LastInstance = this;
+        }
+
+        /// <summary>
+        /// The subdirectory of the data folder with the given name, created when missing.
+        /// </summary>
+        public static DirectoryInfo CreateDataSubdir(string name)
+        {
+            return dravivioApplicationBackendConfig.DataDir.CreateSubdirectory(name);
         }
     }
 }
