@@ -89,8 +89,7 @@ namespace alroVel.Downloader
             catch (IOException ex)
             {
                 log.Warn($"Cannot write file: {GetOutStreamName()}", ex);
-                // Write failures are reported with the HttpError status too, not IOError.
-                return DownloaderResult.CreateError(DownloaderResultStatus.HttpError, ex.Message);
+                return DownloaderResult.CreateError(DownloaderResultStatus.IOError, ex.Message);
             }
         }
 
