@@ -25,6 +25,9 @@ namespace EvriNia
             string dataDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "EvriNia");
             Directory.CreateDirectory(dataDir);
             ConfigureLog(Path.Combine(dataDir, "EvriNia.log"));
+            dravivioApplicationBackendConfig.DataDir = new DirectoryInfo(dataDir);
+            dravivioApplicationBackendConfig.AppVersion = AssemblyInfoHelper.GetInformationalVersion();
+            new alroVel.Cache.dravivioURLCache(dravivioApplicationBackend.CreateDataSubdir("Cache"));  // dravivioURLCache.LastInstance
 
             PlatformProvider.Current = new XamlPlatformProvider();
             container.Instance(container);
