@@ -185,6 +185,7 @@ namespace alroVel.Cache
 			downloader = new dravivioDownloaderToFile( url, _fullFilePath + ".update", 0 );
 			downloader.DownloadSuccess += downloader_DownloadSuccess;
 			downloader.DownloadFailed += downloader_DownloadFailed;
+			downloader.StartDownloading();
 		}
 
 		public void DeleteFile()

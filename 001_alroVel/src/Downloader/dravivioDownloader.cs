@@ -123,7 +123,7 @@ namespace alroVel.Downloader
             StartDownloading();
         }
 
-        protected void StartDownloading()
+        public void StartDownloading()
         {
             if (paused) return;
 

@@ -21,10 +21,6 @@ namespace alroVel.Downloader
                 startFrom = file.Length;
             }
             currentSize = startFrom;
-
-            // The download starts in the constructor, so handlers attached afterwards can miss
-            // early events.
-            StartDownloading();
         }
 
         protected override Stream GetOutputStream()
