@@ -1,3 +1,5 @@
+using System.IO;
+
 namespace alroVel
 {
     /// <summary>
@@ -20,5 +22,13 @@ namespace alroVel
         /// The trainer catalog.
         /// </summary>
         public Device.Trainer.dravivioTrainerManager TrainerManager { get; } = new Device.Trainer.dravivioTrainerManager();
+
+        /// <summary>
+        /// The subdirectory of the data folder with the given name, created when missing.
+        /// </summary>
+        public static DirectoryInfo CreateDataSubdir(string name)
+        {
+            return dravivioApplicationBackendConfig.DataDir.CreateSubdirectory(name);
+        }
     }
 }
