@@ -24,6 +24,11 @@ namespace alroVel
         public Device.Trainer.dravivioTrainerManager TrainerManager { get; } = new Device.Trainer.dravivioTrainerManager();
 
         /// <summary>
+        /// The signed-in user; null before sign-in.
+        /// </summary>
+        public User.dravivioUser LoggedUser { get; set; }
+
+        /// <summary>
         /// The subdirectory of the data folder with the given name, created when missing.
         /// </summary>
         public static DirectoryInfo CreateDataSubdir(string name)

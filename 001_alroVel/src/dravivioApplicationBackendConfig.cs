@@ -16,5 +16,10 @@ namespace alroVel
         /// Version of the program, sent in the User-Agent.
         /// </summary>
         public static string AppVersion { get; set; }
+
+        /// <summary>
+        /// Address of the backend, e.g. "http://127.0.0.1:5080"; the API operations append their paths.
+        /// </summary>
+        public static string ServerUrl { get; set; }
     }
 }

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
 using System.Xml.Serialization;
 using alroVel.IO;
 
@@ -24,9 +26,17 @@ namespace alroVel
             return LoadFromFile(file.FullName);
         }
 
+        /// <summary>
+        /// A dravivioISaveCheck whose hash does not match its content is rejected (null).
+        /// </summary>
         public static T LoadFromFile(string fileName)
         {
-            return Load(fileName, reader => (T)new XmlSerializer(typeof(T)).Deserialize(reader));
+            T data = Load(fileName, reader => (T)new XmlSerializer(typeof(T)).Deserialize(reader));
+            dravivioISaveCheck check = data as dravivioISaveCheck;
+            if (check == null || check.CheckHash == ComputeHash(check))
+                return data;
+            dravivioFileLoader.LogCopyProtection(new FileInfo(fileName), true);
+            return default(T);
         }
 
         public static void SaveToFile(FileInfo file, T data)
@@ -36,7 +46,22 @@ namespace alroVel
 
         public static void SaveToFile(string fileName, T data)
         {
+            if (data is dravivioISaveCheck check)
+                check.CheckHash = ComputeHash(check);
             Save(fileName, writer => new XmlSerializer(typeof(T)).Serialize(writer, data));
+        }
+
+        /// <summary>
+        /// SHA-256 of the object's XML without its hash.
+        /// </summary>
+        private static string ComputeHash(dravivioISaveCheck check)
+        {
+            string hash = check.CheckHash;
+            check.CheckHash = null;
+            StringWriter xml = new StringWriter();
+            new XmlSerializer(typeof(T)).Serialize(xml, check);
+            check.CheckHash = hash;
+            return Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(xml.ToString())));
         }
 
         public static T LoadJsonFromFile(string fileName)

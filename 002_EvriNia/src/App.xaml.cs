@@ -4,6 +4,8 @@ using System.Reflection;
 using System.Windows;
 using Caliburn.Micro;
 using alroVel;
+using alroVel.AR;
+using alroVel.Trial;
 using EvriNia.Main;
 using log4net.Appender;
 using log4net.Config;
@@ -27,12 +29,18 @@ namespace EvriNia
             ConfigureLog(Path.Combine(dataDir, "EvriNia.log"));
             dravivioApplicationBackendConfig.DataDir = new DirectoryInfo(dataDir);
             dravivioApplicationBackendConfig.AppVersion = AssemblyInfoHelper.GetInformationalVersion();
+            dravivioApplicationBackendConfig.ServerUrl = EvriNia.Properties.Settings.Default.ServerUrl;
             new alroVel.Cache.dravivioURLCache(dravivioApplicationBackend.CreateDataSubdir("Cache"));  // dravivioURLCache.LastInstance
 
             PlatformProvider.Current = new XamlPlatformProvider();
             container.Instance(container);
             container.Singleton<IEventAggregator, EventAggregator>();
             container.Instance(new dravivioApplicationBackend());
+            container.Instance(new dravivioARDataManager());
+            dravivioTrialInfoFileStorageManager trialStorage = new dravivioTrialInfoFileStorageManager();
+            trialStorage.LoadFromStorage();
+            trialStorage.Trial.StartSynchronization(TimeSpan.FromSeconds(dravivioTrialInfo.UPDATE_PERIOD));
+            container.Instance(trialStorage.Trial);  // keeps the trial and its timer alive
             container.Singleton<MenuViewModel>();
             container.Singleton<ShellViewModel>();
             IoC.GetInstance = container.GetInstance;

@@ -69,6 +69,17 @@ namespace alroVel.AR
 			return op.Result;
 		}
 
+		/// <summary>
+		/// Connection string of the multiplayer server the signed-in user is given when no route
+		/// or race is named; null when the server gives none. Waits for the answer.
+		/// </summary>
+		public string GetMPServer()
+		{
+			var op = new ApiOperationGetMultiplayerServerInfo( dravivioApplicationBackend.LastInstance?.LoggedUser );
+			op.Start().GetAwaiter().GetResult();
+			return op.Result?.ConnectionString;
+		}
+
 		//-------------
 
 		private string CreateARFilePath( dravivioRouteOverview route )

@@ -1,0 +1,23 @@
+using System.Configuration;
+
+namespace EvriNia.Properties
+{
+    /// <summary>
+    /// The user's settings of the program, kept in the user's configuration file.
+    /// </summary>
+    public sealed class Settings : ApplicationSettingsBase
+    {
+        public static Settings Default { get; } = (Settings)Synchronized(new Settings());
+
+        /// <summary>
+        /// Address of the backend; by default the stand-in on this machine (stubs/Backend).
+        /// </summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("http://127.0.0.1:5080")]
+        public string ServerUrl
+        {
+            get { return (string)this["ServerUrl"]; }
+            set { this["ServerUrl"] = value; }
+        }
+    }
+}
