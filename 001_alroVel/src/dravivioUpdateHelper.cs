@@ -1,4 +1,5 @@
 using System.Reflection;
+using alroVel.Synchronization;
 
 namespace alroVel
 {
@@ -6,7 +7,8 @@ namespace alroVel
     {
         /// <summary>
         /// Copies each public property of source to the writable property of target with the same
-        /// name and type; the others are left as they are.
+        /// name and type, except those marked [dravivioSynchronizationMark(false)]; the others are
+        /// left as they are.
         /// </summary>
         public static void UpdateFromObject(object target, object source)
         {
@@ -14,7 +16,8 @@ namespace alroVel
             {
                 PropertyInfo sourceProperty = source.GetType().GetProperty(targetProperty.Name);
                 if (targetProperty.GetSetMethod() != null && sourceProperty != null && sourceProperty.CanRead
-                    && sourceProperty.PropertyType == targetProperty.PropertyType)
+                    && sourceProperty.PropertyType == targetProperty.PropertyType
+                    && targetProperty.GetCustomAttribute<dravivioSynchronizationMarkAttribute>()?.Synchronize != false)
                     targetProperty.SetValue(target, sourceProperty.GetValue(source));
             }
         }

@@ -1,9 +1,11 @@
 // Stand-in for the product's backend server (not to be had): an ASP.NET Core app that answers
 // the client's API operations from the data it keeps (BackendStore) and serves the AR route
 // files. A failure is a non-2xx status with {"error": text}. The trial and voucher operations
-// always refuse: no days are left, and every voucher is rejected.
+// always refuse: no days are left, and every voucher is rejected. Sign-in is a plain stand-in: any
+// non-empty user name and password sign in; the operations of a user need the session it gave.
 using System;
 using System.IO;
+using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
@@ -51,7 +53,28 @@ namespace Backend
 
             app.MapGet("/trial/period", () => new { remainingdays = 0.0 });
             app.MapPost("/trial/voucher", () => Error(StatusCodes.Status400BadRequest, "The voucher is not valid."));
+
+            app.MapPost("/user/login", (JsonObject body, BackendStore store) =>
+            {
+                string name = (string)body["username"];
+                if (string.IsNullOrEmpty(name) || string.IsNullOrEmpty((string)body["password"]))
+                    return Error(StatusCodes.Status400BadRequest, "A user name and a password are needed.");
+                string session = store.SignIn(name, out BackendUser user);
+                return Results.Json(new { session, user = user.Profile() });
+            });
+            app.MapGet("/user/profile", (HttpRequest request, BackendStore store) => SignedIn(request, store, user => Results.Json(user.Profile())));
             return app;
+        }
+
+        /// <summary>
+        /// The answer for the user whose session the request sends ("Authorization: Bearer");
+        /// without a valid session, 401 and "disconnect".
+        /// </summary>
+        private static IResult SignedIn(HttpRequest request, BackendStore store, Func<BackendUser, IResult> answer)
+        {
+            string header = request.Headers.Authorization.ToString();
+            BackendUser user = header.StartsWith("Bearer ") ? store.FindSession(header.Substring(7)) : null;
+            return user != null ? answer(user) : Results.Json(new { error = "Not signed in.", disconnect = true }, statusCode: StatusCodes.Status401Unauthorized);
         }
 
         private static IResult Error(int status, string text)

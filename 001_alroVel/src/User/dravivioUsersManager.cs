@@ -1,0 +1,74 @@
+using System.Threading.Tasks;
+using alroVel.Api;
+
+namespace alroVel.User
+{
+	/// <summary>
+	/// Signs the user in and out. The signed-in user is the backend's LoggedUser, stored in the
+	/// user's data folder and updated from the backend's profile at each sign-in.
+	/// </summary>
+	public class dravivioUsersManager
+	{
+		private readonly dravivioApplicationBackend backend;
+
+		public dravivioUsersManager( dravivioApplicationBackend backend )
+		{
+			this.backend = backend;
+		}
+
+		/// <summary>
+		/// Null while nobody is signed in.
+		/// </summary>
+		public dravivioUser LoggedUser
+		{
+			get { return backend.LoggedUser; }
+		}
+
+		/// <summary>
+		/// False when the backend refuses the name and password or can't be reached.
+		/// </summary>
+		public async Task<bool> SignIn( string userName, string password )
+		{
+			dravivioApiOperationLogin op = new dravivioApiOperationLogin( userName, password );
+			await op.Start();
+			if ( op.Success )
+				SetLoggedUser( op.Result );
+			return op.Success;
+		}
+
+		/// <summary>
+		/// Signs in with the session of an earlier sign-in: the backend checks it and sends the
+		/// profile. False when it refuses the session or can't be reached.
+		/// </summary>
+		public async Task<bool> Resume( string session )
+		{
+			dravivioApiOperationGetUser op = new dravivioApiOperationGetUser( new dravivioUser() { Session = session } );
+			await op.Start();
+			if ( op.Success )
+			{
+				op.Result.Session = session;
+				SetLoggedUser( op.Result );
+			}
+			return op.Success;
+		}
+
+		public void SignOut()
+		{
+			backend.LoggedUser = null;
+		}
+
+		private void SetLoggedUser( dravivioUser downloaded )
+		{
+			dravivioUser user = dravivioUser.Load( downloaded.Id );
+			if ( user == null )
+				user = downloaded;
+			else
+			{
+				user.Update( downloaded );
+				user.Session = downloaded.Session;
+			}
+			user.Save();
+			backend.LoggedUser = user;
+		}
+	}
+}
