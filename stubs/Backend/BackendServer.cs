@@ -63,6 +63,13 @@ namespace Backend
                 return Results.Json(new { session, user = user.Profile() });
             });
             app.MapGet("/user/profile", (HttpRequest request, BackendStore store) => SignedIn(request, store, user => Results.Json(user.Profile())));
+
+            // The activities: each user's own, kept as sent; any one's detail by its id.
+            app.MapPost("/activity/upload", (HttpRequest request, JsonObject body, BackendStore store) =>
+                SignedIn(request, store, user => Results.Json(new { workoutid = store.AddActivity(user, body) })));
+            app.MapGet("/activity/find", (HttpRequest request, BackendStore store) => SignedIn(request, store, user => Results.Json(store.FindActivities(user))));
+            app.MapGet("/activity/detail", (HttpRequest request, int workoutid, BackendStore store) => SignedIn(request, store, user =>
+                store.FindActivity(workoutid) is JsonObject activity ? Results.Json(activity) : Error(StatusCodes.Status404NotFound, $"No activity {workoutid}.")));
             return app;
         }
 

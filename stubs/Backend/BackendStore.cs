@@ -1,6 +1,7 @@
 // Part of the stand-in for the product's backend server (stubs/Backend): the data it keeps.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Text.Json.Nodes;
@@ -17,6 +18,8 @@ namespace Backend
         private readonly ConcurrentDictionary<string, BackendUser> users = new ConcurrentDictionary<string, BackendUser>();
         private readonly ConcurrentDictionary<string, BackendUser> sessions = new ConcurrentDictionary<string, BackendUser>();
         private int lastUserId;
+        private readonly ConcurrentDictionary<int, JsonObject> activities = new ConcurrentDictionary<int, JsonObject>();
+        private int lastActivityId;
 
         /// <summary>
         /// A new job, running, that /async/state reports until it is completed.
@@ -47,6 +50,33 @@ namespace Backend
         public BackendUser FindSession(string session)
         {
             return sessions.TryGetValue(session, out BackendUser user) ? user : null;
+        }
+
+        /// <summary>
+        /// Keeps an activity the user sent (in the form /activity/detail answers); its new id.
+        /// </summary>
+        public int AddActivity(BackendUser user, JsonObject activity)
+        {
+            int id = Interlocked.Increment(ref lastActivityId);
+            activity["workoutid"] = id;
+            activity["userid"] = user.Id;
+            activities[id] = activity;
+            return id;
+        }
+
+        public JsonObject FindActivity(int id)
+        {
+            return activities.TryGetValue(id, out JsonObject activity) ? activity : null;
+        }
+
+        /// <summary>
+        /// The summaries of the user's activities, as /activity/find answers.
+        /// </summary>
+        public JsonArray FindActivities(BackendUser user)
+        {
+            string[] keys = { "workoutid", "duration", "distance", "title", "starttime", "activitysourcetype", "aggregates", "totals" };
+            return new JsonArray(activities.Values.Where(a => (int)a["userid"] == user.Id)
+                .Select(a => (JsonNode)new JsonObject(keys.Select(k => KeyValuePair.Create(k, a[k]?.DeepClone())))).ToArray());
         }
 
         /// <summary>

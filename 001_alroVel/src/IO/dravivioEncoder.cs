@@ -18,5 +18,18 @@ namespace alroVel.IO
             using (StreamReader reader = new StreamReader(gzip, Encoding.UTF8))
                 return reader.ReadToEnd();
         }
+
+        public static string ToBase64CompressedString(string text)
+        {
+            using (MemoryStream compressed = new MemoryStream())
+            {
+                using (GZipStream gzip = new GZipStream(compressed, CompressionMode.Compress))
+                {
+                    byte[] bytes = Encoding.UTF8.GetBytes(text);
+                    gzip.Write(bytes, 0, bytes.Length);
+                }
+                return Convert.ToBase64String(compressed.ToArray());
+            }
+        }
     }
 }

@@ -1,11 +1,13 @@
 using System.Threading.Tasks;
+using alroVel.Activity;
 using alroVel.Api;
 
 namespace alroVel.User
 {
 	/// <summary>
 	/// Signs the user in and out. The signed-in user is the backend's LoggedUser, stored in the
-	/// user's data folder and updated from the backend's profile at each sign-in.
+	/// user's data folder and updated from the backend's profile at each sign-in; the user's
+	/// activities are synchronized then.
 	/// </summary>
 	public class dravivioUsersManager
 	{
@@ -23,6 +25,11 @@ namespace alroVel.User
 		{
 			get { return backend.LoggedUser; }
 		}
+
+		/// <summary>
+		/// The signed-in user's activities; null while nobody is signed in.
+		/// </summary>
+		public dravivioActivityManager ActivityManager { get; private set; }
 
 		/// <summary>
 		/// False when the backend refuses the name and password or can't be reached.
@@ -55,6 +62,7 @@ namespace alroVel.User
 		public void SignOut()
 		{
 			backend.LoggedUser = null;
+			ActivityManager = null;
 		}
 
 		private void SetLoggedUser( dravivioUser downloaded )
@@ -69,6 +77,8 @@ namespace alroVel.User
 			}
 			user.Save();
 			backend.LoggedUser = user;
+			ActivityManager = new dravivioActivityFileBasedManager( user );
+			ActivityManager.ActivityInfos.Synchronize();
 		}
 	}
 }

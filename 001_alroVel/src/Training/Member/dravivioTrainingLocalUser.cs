@@ -491,7 +491,7 @@ namespace alroVel.Training.Member
         protected dravivioActivity CreateNewActivityWithStatistic()
         {
             dravivioActivity newActivity = activityManager.CreateNewActivity();
-            newActivity.ActivityStatistic = dravivioActivityFactory.CreateActivityStatistics(User);
+            newActivity.ActivityStatistic = dravivioActivityFactory.CreateActivityStatistics(User, false);
 
             return newActivity;
         }
