@@ -5,8 +5,11 @@ using System.Windows;
 using Caliburn.Micro;
 using alroVel;
 using alroVel.AR;
+using alroVel.Activity;
+using alroVel.User;
 using alroVel.Trial;
 using EvriNia.Main;
+using EvriNia.User;
 using log4net.Appender;
 using log4net.Config;
 using log4net.Layout;
@@ -41,6 +44,9 @@ namespace EvriNia
             trialStorage.LoadFromStorage();
             trialStorage.Trial.StartSynchronization(TimeSpan.FromSeconds(dravivioTrialInfo.UPDATE_PERIOD));
             container.Instance(trialStorage.Trial);  // keeps the trial and its timer alive
+            dravivioUsersManager usersManager = new dravivioUsersManager(container.GetInstance<dravivioApplicationBackend>());
+            container.Instance(usersManager);
+            container.Handler<dravivioActivityManager>(c => usersManager.ActivityManager);  // the signed-in user's
             container.Singleton<MenuViewModel>();
             container.Singleton<ShellViewModel>();
             IoC.GetInstance = container.GetInstance;
@@ -51,6 +57,18 @@ namespace EvriNia
             ViewModelBinder.Bind(container.GetInstance<ShellViewModel>(), shell, null);
             MainWindow = shell;
             shell.Show();
+            SignIn(usersManager);
+        }
+
+        /// <summary>
+        /// Signs in again with the saved session; without one, or when it is refused, shows the
+        /// sign-in.
+        /// </summary>
+        private async void SignIn(dravivioUsersManager usersManager)
+        {
+            string session = EvriNia.Properties.Settings.Default.Session;
+            if (string.IsNullOrEmpty(session) || !await usersManager.Resume(session))
+                container.GetInstance<IEventAggregator>().PublishOnUIThread(new MainNavigateMessage(new SignInView()));
         }
 
         private static void ConfigureLog(string logFile)

@@ -19,5 +19,26 @@ namespace EvriNia.Properties
             get { return (string)this["ServerUrl"]; }
             set { this["ServerUrl"] = value; }
         }
+
+        /// <summary>
+        /// The user name of the last sign-in.
+        /// </summary>
+        [UserScopedSetting]
+        public string UserName
+        {
+            get { return (string)this["UserName"]; }
+            set { this["UserName"] = value; }
+        }
+
+        /// <summary>
+        /// The session of the last sign-in, with which the start signs in again; null after a
+        /// sign-out.
+        /// </summary>
+        [UserScopedSetting]
+        public string Session
+        {
+            get { return (string)this["Session"]; }
+            set { this["Session"] = value; }
+        }
     }
 }

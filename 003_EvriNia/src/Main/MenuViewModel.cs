@@ -1,4 +1,6 @@
 using Caliburn.Micro;
+using alroVel.User;
+using EvriNia.User;
 
 namespace EvriNia.Main
 {
@@ -7,6 +9,15 @@ namespace EvriNia.Main
     /// </summary>
     public class MenuViewModel : PropertyChangedBase
     {
+        private readonly IEventAggregator _messenger;
+        private readonly dravivioUsersManager _usersManager;
+
+        public MenuViewModel(IEventAggregator messenger, dravivioUsersManager usersManager)
+        {
+            _messenger = messenger;
+            _usersManager = usersManager;
+        }
+
         public void Dashboard()
         {
         }
@@ -59,8 +70,15 @@ namespace EvriNia.Main
         {
         }
 
+        /// <summary>
+        /// Signs out, forgets the saved session and shows the sign-in.
+        /// </summary>
         public void Logout()
         {
+            _usersManager.SignOut();
+            EvriNia.Properties.Settings.Default.Session = null;
+            EvriNia.Properties.Settings.Default.Save();
+            _messenger.PublishOnUIThread(new MainNavigateMessage(new SignInView()));
         }
     }
 }
