@@ -28,6 +28,16 @@ namespace alroVel
         /// </summary>
         public User.dravivioUser LoggedUser { get; set; }
 
+        private Training.dravivioTraining training;
+
+        /// <summary>
+        /// Holds the training that runs now, in place of the one before.
+        /// </summary>
+        public void SetTraining(Training.dravivioTraining training)
+        {
+            this.training = training;
+        }
+
         /// <summary>
         /// The subdirectory of the data folder with the given name, created when missing.
         /// </summary>

@@ -1,6 +1,7 @@
 using System;
 using alroVel.Device.Command;
 using alroVel.Device.Settings;
+using alroVel.Route;
 using alroVel.Threading;
 
 namespace alroVel.Device.Mock
@@ -14,7 +15,7 @@ namespace alroVel.Device.Mock
     public class dravivioDeviceMock : dravivioDevice, IDisposable
     {
         private const int DEFAULT_RIDER_POWER = 150;
-        private const double CADENCE = 85, GRAVITY = 9.81, ROLLING_RESISTANCE = 0.004, AIR_DRAG = 0.5 * 1.2 * 0.4;
+        private const double CADENCE = 85;
         private int targetPower = 100;
         private float slope;
         private bool slopeMode;
@@ -57,25 +58,13 @@ namespace alroVel.Device.Mock
         }
 
         /// <summary>
-        /// The speed in m/s at which power covers rolling, climbing and air resistance (found by
-        /// bisection).
+        /// The speed in m/s of rider and bike at the power on the slope (%).
         /// </summary>
         private double Speed(double power, double slopePercent)
         {
             dravivioDeviceUserDefinedEnvironment environment = Settings as dravivioDeviceUserDefinedEnvironment;
             double mass = environment != null ? environment.User.Weight + environment.Bike.Weight : 85;
-            double angle = Math.Atan(slopePercent / 100);
-            double force = mass * GRAVITY * (ROLLING_RESISTANCE * Math.Cos(angle) + Math.Sin(angle));
-            double low = 0, high = 30;
-            for (int i = 0; i < 40; i++)
-            {
-                double v = (low + high) / 2;
-                if (AIR_DRAG * v * v * v + force * v < power)
-                    low = v;
-                else
-                    high = v;
-            }
-            return low;
+            return dravivioRouteMath.GetSpeedFromWat(power, mass, slopePercent);
         }
 
         public void Dispose()

@@ -7,7 +7,6 @@ using alroVel.Device.PedalData;
 using alroVel.Device.ValueReader;
 using alroVel.Properties;
 using alroVel.Route;
-using alroVel.Training.Trainer;
 using alroVel.User;
 using alroVel.User.Bike;
 using log4net;
@@ -468,6 +467,18 @@ namespace alroVel.Training.Member
         {
             // Speed comes from power with rider plus bike weight and is capped at MAX_SPEED.
             return Math.Min(MAX_SPEED, dravivioRouteMath.GetSpeedFromWat(wat, user.Weight + bike.Weight, slope));
+        }
+
+        /// <summary>
+        /// Speed and distance of a main part without a route: the speed of a typical rider at the
+        /// power read, on the slope, over the seconds since the last call.
+        /// </summary>
+        protected void UpdateSpeedAndDistance(double slope)
+        {
+            dravivioDeviceAttributeValue powerValue = reader.GetCurrectValueByAttribute(dravivioAttribute.Power);
+            _speed = powerValue != null && powerValue.IsValid ? GetSpeedFromWat(powerValue.Value, slope) : 0;
+            _elapsedDistance += (training.ElapsedTime - _lastElapsedTime) * _speed;
+            _lastElapsedTime = training.ElapsedTime;
         }
 
         protected override void training_TrainingStarted(dravivioTraining training)
