@@ -13,7 +13,7 @@ namespace EvriNia.Tests.Activities
     [Collection("Backend")]
     public class ActivityManagerTests
     {
-        private static async Task<dravivioUser> SignIn(string userName)
+        internal static async Task<dravivioUser> SignIn(string userName)
         {
             dravivioApiOperationLogin login = new dravivioApiOperationLogin(userName, "secret");
             await login.Start();

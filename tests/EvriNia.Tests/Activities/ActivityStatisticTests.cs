@@ -73,7 +73,7 @@ namespace EvriNia.Tests.Activities
             Assert.Equal(600, lap.Statistic.CountedTime.TotalSeconds);
             Assert.Equal(130, lap.Statistic.AttributesStatistics.GetStatisticForAttribute(dravivioAttribute.HR_CALC).Average);
             Assert.Equal(0, lap.Statistic.AttributesStatistics.GetStatisticForAttribute(dravivioAttribute.Cadence).Average);
-            Assert.Empty(lap.Statistic.PowerPeaks);
+            Assert.Empty(lap.Statistic.PowerSurges);
         }
     }
 }

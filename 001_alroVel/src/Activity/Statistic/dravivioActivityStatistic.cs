@@ -104,7 +104,7 @@ namespace alroVel.Activity.Statistic
         }
 
         /// <summary>
-        /// The statistic of the whole activity; final (a finished ride) adds the peaks and surges.
+        /// The statistic of the whole activity; final (a finished ride) adds the surges.
         /// </summary>
         public void Refresh(dravivioActivity act, bool final)
         {
@@ -154,12 +154,11 @@ namespace alroVel.Activity.Statistic
             dravivioUser zonesUser = user ?? act.Owner;
             PowerZonesStatistic = ComputeZones(zonesUser?.GetPowerZones(), power, speed, interval);
             HeartRateZonesStatistic = ComputeZones(zonesUser?.GetHeartRateZones(), Slice(act.GetTimeseries(dravivioAttribute.HeartRate), from, to), speed, interval);
-            if (!final)
-                return;
-
             PowerPeaks.Clear();
             foreach (int seconds in PeakSeconds)
                 PowerPeaks.Add(new dravivioActivityPeakValue() { Interval = TimeSpan.FromSeconds(seconds), PeakValue = RollingAverages(watts, seconds / interval).DefaultIfEmpty(0).Max() });
+            if (!final)
+                return;
 
             // A surge is a rise of the power from below a level to the level or above, counted for
             // each level of SurgeLevels; without an FTP there are none.

@@ -411,14 +411,6 @@ namespace alroVel.Training.Member
             coolDownActivity.StartTime = DateTime.Now.Add(TimeSpan.FromSeconds(2));
 
             SetDeviceContorollerText(coolDownActivity.ActivityName);
-
-            //remote control
-            foreach (dravivioDevice device in user.DeviceManager.Devices)
-            {
-                dravivioIDeviceRemoteControl remControl = device.RemoteControl;
-                if (remControl != null)
-                    remControl.onRemoteControlAction += remControl_onRemoteControlAction;
-            }
         }
 
         private void remControl_onRemoteControlAction(dravivioIDeviceRemoteControl remControl, RemoteControlActionType action)
