@@ -20,6 +20,10 @@ namespace alroVel.Device.Mock
         private float slope;
         private bool slopeMode;
         private readonly OneTickTimer timer;
+        /// <summary>
+        /// The timer's second and a command each record power and speed together.
+        /// </summary>
+        private readonly object simulation = new object();
 
         public dravivioDeviceMock(dravivioDeviceMockInfo info)
         {
@@ -50,11 +54,14 @@ namespace alroVel.Device.Mock
 
         private void Simulate()
         {
-            int riderPower = ((dravivioDeviceMockInfo)DeviceInfo).Power;
-            double power = slopeMode ? (riderPower >= 0 ? riderPower : DEFAULT_RIDER_POWER) : targetPower;
-            RecordValue(dravivioAttribute.Power, power, 0);
-            RecordValue(dravivioAttribute.Speed, Speed(power, slopeMode ? slope : 0), 0);
-            RecordValue(dravivioAttribute.Cadence, power > 0 ? CADENCE : 0, 0);
+            lock (simulation)
+            {
+                int riderPower = ((dravivioDeviceMockInfo)DeviceInfo).Power;
+                double power = slopeMode ? (riderPower >= 0 ? riderPower : DEFAULT_RIDER_POWER) : targetPower;
+                RecordValue(dravivioAttribute.Power, power, 0);
+                RecordValue(dravivioAttribute.Speed, Speed(power, slopeMode ? slope : 0), 0);
+                RecordValue(dravivioAttribute.Cadence, power > 0 ? CADENCE : 0, 0);
+            }
         }
 
         /// <summary>
