@@ -16,6 +16,7 @@ namespace alroVel
         public dravivioApplicationBackend()
         {
             LastInstance = this;
+            Routes = new Route.dravivioRouteManager(this);
         }
 
         /// <summary>
@@ -27,6 +28,8 @@ namespace alroVel
         /// The signed-in user; null before sign-in.
         /// </summary>
         public User.dravivioUser LoggedUser { get; set; }
+
+        public Route.dravivioRouteManager Routes { get; private set; }
 
         private Training.dravivioTraining training;
 

@@ -40,6 +40,8 @@ namespace EvriNia
             container.Singleton<IEventAggregator, EventAggregator>();
             container.Instance(new dravivioApplicationBackend());
             container.Instance(new dravivioARDataManager());
+            container.Instance(container.GetInstance<dravivioApplicationBackend>().Routes);
+            container.Instance(new alroVel.Route.RouteVideo.dravivioRouteVideoManager());
             dravivioTrialInfoFileStorageManager trialStorage = new dravivioTrialInfoFileStorageManager();
             trialStorage.LoadFromStorage();
             trialStorage.Trial.StartSynchronization(TimeSpan.FromSeconds(dravivioTrialInfo.UPDATE_PERIOD));

@@ -70,6 +70,17 @@ namespace Backend
             app.MapGet("/activity/find", (HttpRequest request, BackendStore store) => SignedIn(request, store, user => Results.Json(store.FindActivities(user))));
             app.MapGet("/activity/detail", (HttpRequest request, int workoutid, BackendStore store) => SignedIn(request, store, user =>
                 store.FindActivity(workoutid) is JsonObject activity ? Results.Json(activity) : Error(StatusCodes.Status404NotFound, $"No activity {workoutid}.")));
+
+            // The routes shipped in Routes/; their records and split times come from the activities
+            // ridden on them (virtualrouteid).
+            app.MapPost("/route/find", (HttpRequest request, JsonObject body, BackendStore store) =>
+                SignedIn(request, store, user => Results.Json(store.FindRoutes(body, BaseUrl(request)))));
+            app.MapGet("/route/detail", (HttpRequest request, int routeid, BackendStore store) => SignedIn(request, store, user =>
+                store.FindRoute(routeid, BaseUrl(request)) is JsonObject route ? Results.Json(route) : NoRoute(routeid)));
+            app.MapGet("/route/records", (HttpRequest request, int routeid, int start, int count, BackendStore store, string username = null, bool? sortusername = null, bool? sortduration = null) =>
+                SignedIn(request, store, user => store.FindRouteRecords(routeid, username, sortusername, sortduration, start, count) is JsonArray records ? Results.Json(records) : NoRoute(routeid)));
+            app.MapPost("/route/comment", (HttpRequest request, JsonObject body, BackendStore store) =>
+                SignedIn(request, store, user => store.AddComment(user, body) ? Results.Json(new { }) : NoRoute((int)body["routeid"])));
             return app;
         }
 
@@ -82,6 +93,16 @@ namespace Backend
             string header = request.Headers.Authorization.ToString();
             BackendUser user = header.StartsWith("Bearer ") ? store.FindSession(header.Substring(7)) : null;
             return user != null ? answer(user) : Results.Json(new { error = "Not signed in.", disconnect = true }, statusCode: StatusCodes.Status401Unauthorized);
+        }
+
+        private static string BaseUrl(HttpRequest request)
+        {
+            return $"{request.Scheme}://{request.Host}";
+        }
+
+        private static IResult NoRoute(int routeId)
+        {
+            return Error(StatusCodes.Status404NotFound, $"No route {routeId}.");
         }
 
         private static IResult Error(int status, string text)
