@@ -17,6 +17,7 @@ namespace alroVel
         {
             LastInstance = this;
             Routes = new Route.dravivioRouteManager(this);
+            OnlineRaceManager = new OnlineRace.dravivioOnlineRaceManager(this);
         }
 
         /// <summary>
@@ -30,6 +31,8 @@ namespace alroVel
         public User.dravivioUser LoggedUser { get; set; }
 
         public Route.dravivioRouteManager Routes { get; private set; }
+
+        public OnlineRace.dravivioOnlineRaceManager OnlineRaceManager { get; private set; }
 
         private Training.dravivioTraining training;
 

@@ -42,6 +42,9 @@ namespace EvriNia
             container.Instance(new dravivioARDataManager());
             container.Instance(container.GetInstance<dravivioApplicationBackend>().Routes);
             container.Instance(new alroVel.Route.RouteVideo.dravivioRouteVideoManager());
+            container.Instance(container.GetInstance<dravivioApplicationBackend>().OnlineRaceManager);
+            container.Instance(new alroVel.Challenge.dravivioChallengeManager());
+            container.Instance(new alroVel.Notification.dravivioNotificationManager(container.GetInstance<dravivioApplicationBackend>()));
             dravivioTrialInfoFileStorageManager trialStorage = new dravivioTrialInfoFileStorageManager();
             trialStorage.LoadFromStorage();
             trialStorage.Trial.StartSynchronization(TimeSpan.FromSeconds(dravivioTrialInfo.UPDATE_PERIOD));

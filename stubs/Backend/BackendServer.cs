@@ -15,7 +15,7 @@ using Microsoft.Extensions.Logging;
 
 namespace Backend
 {
-    public static class BackendServer
+    public static partial class BackendServer
     {
         /// <summary>
         /// The app listening on url (e.g. "http://127.0.0.1:0" for a free port); its BackendStore
@@ -81,6 +81,7 @@ namespace Backend
                 SignedIn(request, store, user => store.FindRouteRecords(routeid, username, sortusername, sortduration, start, count) is JsonArray records ? Results.Json(records) : NoRoute(routeid)));
             app.MapPost("/route/comment", (HttpRequest request, JsonObject body, BackendStore store) =>
                 SignedIn(request, store, user => store.AddComment(user, body) ? Results.Json(new { }) : NoRoute((int)body["routeid"])));
+            MapRaces(app);
             return app;
         }
 

@@ -14,7 +14,7 @@ namespace Backend
     /// <summary>
     /// The data the stand-in keeps, in memory for the run.
     /// </summary>
-    public class BackendStore
+    public partial class BackendStore
     {
         private readonly ConcurrentDictionary<string, AsyncJob> jobs = new ConcurrentDictionary<string, AsyncJob>();
         private int lastJobId;

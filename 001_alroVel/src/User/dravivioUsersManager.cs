@@ -65,6 +65,17 @@ namespace alroVel.User
 			ActivityManager = null;
 		}
 
+		/// <summary>
+		/// The signed-in user's career tasks with the user's progress; null when the backend can't
+		/// say.
+		/// </summary>
+		public async Task<dravivioUserCareerTask[]> GetCareerTasks()
+		{
+			dravivioApiOperationGetCareerTasks op = new dravivioApiOperationGetCareerTasks( LoggedUser );
+			await op.Start();
+			return op.Result;
+		}
+
 		private void SetLoggedUser( dravivioUser downloaded )
 		{
 			dravivioUser user = dravivioUser.Load( downloaded.Id );
