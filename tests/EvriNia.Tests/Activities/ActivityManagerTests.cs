@@ -23,7 +23,7 @@ namespace EvriNia.Tests.Activities
         /// <summary>
         /// 10 minutes at the power with a 10 s sprint at twice it each minute, at 8 m/s.
         /// </summary>
-        private static dravivioActivity Ride(dravivioActivityManager manager, DateTime start, float watts)
+        internal static dravivioActivity Ride(dravivioActivityManager manager, DateTime start, float watts)
         {
             dravivioActivity ride = manager.CreateNewActivity();
             ride.StartTime = start;
