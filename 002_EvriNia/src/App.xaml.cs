@@ -38,18 +38,20 @@ namespace EvriNia
             PlatformProvider.Current = new XamlPlatformProvider();
             container.Instance(container);
             container.Singleton<IEventAggregator, EventAggregator>();
-            container.Instance(new dravivioApplicationBackend());
+            dravivioApplicationBackend backend = new dravivioApplicationBackend();
+            container.Instance(backend);
             container.Instance(new dravivioARDataManager());
-            container.Instance(container.GetInstance<dravivioApplicationBackend>().Routes);
+            container.Instance(backend.Routes);
             container.Instance(new alroVel.Route.RouteVideo.dravivioRouteVideoManager());
-            container.Instance(container.GetInstance<dravivioApplicationBackend>().OnlineRaceManager);
+            container.Instance(backend.OnlineRaceManager);
             container.Instance(new alroVel.Challenge.dravivioChallengeManager());
-            container.Instance(new alroVel.Notification.dravivioNotificationManager(container.GetInstance<dravivioApplicationBackend>()));
+            container.Singleton<EvriNia.OnlineRaces.ServerTimeService>();
+            container.Instance(new alroVel.Notification.dravivioNotificationManager(backend));
             dravivioTrialInfoFileStorageManager trialStorage = new dravivioTrialInfoFileStorageManager();
             trialStorage.LoadFromStorage();
             trialStorage.Trial.StartSynchronization(TimeSpan.FromSeconds(dravivioTrialInfo.UPDATE_PERIOD));
             container.Instance(trialStorage.Trial);  // keeps the trial and its timer alive
-            dravivioUsersManager usersManager = new dravivioUsersManager(container.GetInstance<dravivioApplicationBackend>());
+            dravivioUsersManager usersManager = new dravivioUsersManager(backend);
             container.Instance(usersManager);
             container.Handler<dravivioActivityManager>(c => usersManager.ActivityManager);  // the signed-in user's
             container.Singleton<MenuViewModel>();

@@ -13,6 +13,7 @@ using alroVel.User;
 using EvriNia.Tests.Activities;
 using EvriNia.Tests.Api;
 using EvriNia.Tests.Routes;
+using EvriNia.OnlineRaces;
 using Xunit;
 
 namespace EvriNia.Tests.Races
@@ -69,15 +70,20 @@ namespace EvriNia.Tests.Races
         }
 
         [Fact]
-        public async Task ServerTimeDiff_IsTheServersClockLessOurs_AndAnUnreachableServerThrows()
+        public async Task ServerTime_IsOurClockPlusTheServersDiff_AndAnUnreachableServerResetsIt()
         {
             dravivioOnlineRaceManager manager = (await SignIn("timekeeper")).OnlineRaceManager;
-            Assert.InRange((await manager.GetServerTimeDiff()).TotalSeconds, -1, 1);
+            ServerTimeService service = new ServerTimeService(manager);
+            Assert.True(await service.Refresh());
+            Assert.InRange(service.TimeOffset.TotalSeconds, -1, 1);
+            Assert.InRange((service.GetServerTime() - DateTime.Now).TotalSeconds, -1, 1);
             string url = dravivioApplicationBackendConfig.ServerUrl;
             try
             {
                 dravivioApplicationBackendConfig.ServerUrl = "http://127.0.0.1:1";
                 await Assert.ThrowsAnyAsync<alroVelException>(() => manager.GetServerTimeDiff());
+                Assert.False(await service.Refresh());
+                Assert.Equal(TimeSpan.Zero, service.TimeOffset);
             }
             finally
             {
