@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading.Tasks;
 using alroVel.Device.Mock;
 using alroVel.Device.Settings;
 using alroVel.Device.Trainer;
@@ -9,9 +8,8 @@ using alroVel.Device.WinBLE;
 namespace alroVel.Device
 {
     /// <summary>
-    /// The devices of one user: the trainer and the sensors. Until a trainer type is selected the
-    /// trainer is the program's simulator; the Windows BLE manager looks for the sensors and for
-    /// the selected trainer, and creates what it finds.
+    /// The devices of one user: the trainer, which is the program's simulator, and the sensors
+    /// that the Windows BLE manager finds and creates.
     /// </summary>
     public class dravivioDeviceMainManager : IDisposable
     {
@@ -49,38 +47,10 @@ namespace alroVel.Device
             get { return (Trainer.IsMock ? new dravivioDevice[] { mock } : new dravivioDevice[0]).Concat(WinBleManager.Devices).ToArray(); }
         }
 
-        /// <summary>
-        /// Makes the trainer of that type the user's trainer and looks for it; null selects the
-        /// simulator.
-        /// </summary>
-        public void SelectTrainer(dravivioTrainerType trainerType)
-        {
-            if (trainerType == null || trainerType.Id == MockTrainerType.Id)
-            {
-                Trainer = new dravivioDeviceTrainer(MockTrainerType, mock);
-                return;
-            }
-            Trainer = new dravivioDeviceTrainer(trainerType, WinBleManager.Devices.FirstOrDefault(d => d.DeviceInfo.RepresentedTrainerInfo == trainerType));
-            ScanFor(trainerType);
-        }
-
-        /// <summary>
-        /// Starts the scan, or tries again a second later while another scan runs.
-        /// </summary>
-        private void ScanFor(dravivioTrainerType trainerType)
-        {
-            if (!WinBleManager.ScanForNewDevices(trainerType) && WinBleManager.ScanInProgress && Trainer.TrainerType == trainerType)
-                Task.Delay(1000).ContinueWith(t => ScanFor(trainerType));
-        }
-
         private void WinBleManager_DeviceDiscoverFinished(dravivioDeviceManager manager)
         {
             foreach (dravivioDeviceInfo info in manager.DiscoveredDevices)
-            {
-                dravivioDevice device = manager.CreateDevice(info);
-                if (device != null && info.IsTrainer && info.RepresentedTrainerInfo == Trainer.TrainerType)
-                    Trainer.ResistanceControllerDevice = device;
-            }
+                manager.CreateDevice(info);
         }
 
         public void Dispose()

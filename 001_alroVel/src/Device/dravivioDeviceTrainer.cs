@@ -6,8 +6,7 @@ using alroVel.Device.Trainer;
 namespace alroVel.Device
 {
     /// <summary>
-    /// The user's trainer: its catalog type and the device that sets its resistance (null until
-    /// that device is found).
+    /// The user's trainer: its catalog type and the device that sets its resistance.
     /// </summary>
     public class dravivioDeviceTrainer
     {
