@@ -93,7 +93,7 @@ namespace alroVel.Device
         /// </summary>
         public virtual bool StartCommand(dravivioDeviceCommand cmd)
         {
-            FinishCommandWithResult(cmd, new dravivioDeviceCommandResult(false, "not supported"));
+            FinishCommandWithResult(cmd, new dravivioDeviceCommandResult(false));
             return false;
         }
 

@@ -5,18 +5,12 @@ namespace alroVel.Device
     /// </summary>
     public class dravivioDeviceCommandResult
     {
-        public dravivioDeviceCommandResult(bool success, string message = null)
+        public dravivioDeviceCommandResult(bool success)
         {
             Success = success;
-            Message = message;
         }
 
         public bool Success { get; private set; }
-
-        /// <summary>
-        /// Why the command failed.
-        /// </summary>
-        public string Message { get; private set; }
     }
 
     /// <summary>

@@ -27,10 +27,5 @@ namespace alroVel.Device
         {
             return !(a == b);
         }
-
-        public override string ToString()
-        {
-            return IDValue;
-        }
     }
 }

@@ -34,12 +34,6 @@ namespace alroVel.Device
             Initialized = true;
         }
 
-        public event dravivioDevice.dravivioDeviceAction DeviceAdded
-        {
-            add { _DeviceAdded += value; }
-            remove { _DeviceAdded -= value; }
-        }
-
         public event dravivioDeviceManagerAction DeviceDiscoverFinished
         {
             add { _DeviceDiscoverFinished += value; }

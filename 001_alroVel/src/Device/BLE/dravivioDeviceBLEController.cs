@@ -147,7 +147,7 @@ namespace alroVel.Device.BLE
         public void FinishCommandWithFailResult(dravivioDeviceCommand cmd, string reason)
         {
             log.Info(string.Format("Command {0} failed: {1}", cmd.CommandType, reason));
-            commandMethod(cmd, new dravivioDeviceCommandResult(false, reason));
+            commandMethod(cmd, new dravivioDeviceCommandResult(false));
         }
 
         /// <summary>

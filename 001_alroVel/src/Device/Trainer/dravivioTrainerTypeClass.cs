@@ -26,10 +26,5 @@ namespace alroVel.Device.Trainer
         }
 
         public string Name { get; private set; }
-
-        public override string ToString()
-        {
-            return Name;
-        }
     }
 }
