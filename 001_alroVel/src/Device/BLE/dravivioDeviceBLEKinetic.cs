@@ -67,11 +67,6 @@ namespace alroVel.Device.BLE
                 case dravivioDeviceCommandType.GetRollDownCalibrationRollDownTime:
                     FinishCommandWithResult(cmd, new dravivioDeviceCommandResult<float>(true, rollDownTime));
                     break;
-                default:
-                    // The other roll-down steps run in the Kinetic SDK.
-                    if (status != Kinetic.KineticSDK.APIStatus.APISTATUS_INITIALIZED)
-                        FinishCommandWithFailResult(cmd, "Kinetic SDK not initialized: " + status);
-                    break;
             }
             return true;
         }
