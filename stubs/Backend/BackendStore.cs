@@ -244,7 +244,6 @@ namespace Backend
         public JsonNode Result { get; set; }
         public bool Completed { get; set; }
     }
-}
 
     /// <summary>
     /// A signed-up user. The profile holds made-up values; the zones follow the FTP and a maximum
@@ -282,3 +281,4 @@ namespace Backend
             };
         }
     }
+}
