@@ -110,7 +110,11 @@ namespace alroVel.Api
 		protected virtual void SetUpParameters()
 		{ }
 
-		protected abstract void SetResult( JToken json );
+		/// <summary>
+		/// Takes the answer of a successful call; an operation without a result ignores it.
+		/// </summary>
+		protected virtual void SetResult( JToken json )
+		{ }
 
 		/// <summary>
 		/// Sends the call and raises onFinish. Its continuations don't return to the caller's

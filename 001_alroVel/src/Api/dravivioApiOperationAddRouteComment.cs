@@ -23,8 +23,5 @@ namespace alroVel.Api
 		protected override string MethodUri => "/route/comment";
 
 		protected override JToken RequestBody => new JObject { [ "routeid" ] = routeId, [ "rating" ] = rating, [ "comment" ] = comment };
-
-		protected override void SetResult( JToken json )
-		{ }
 	}
 }

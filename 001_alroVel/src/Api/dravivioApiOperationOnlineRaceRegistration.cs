@@ -21,8 +21,5 @@ namespace alroVel.Api
 		protected override string MethodUri => register ? "/onlinerace/register" : "/onlinerace/unregister";
 
 		protected override JToken RequestBody => new JObject { [ "raceid" ] = raceId };
-
-		protected override void SetResult( JToken json )
-		{ }
 	}
 }

@@ -19,8 +19,5 @@ namespace alroVel.Api
 		protected override string MethodUri => "/notification/read";
 
 		protected override JToken RequestBody => new JObject { [ "id" ] = notificationId };
-
-		protected override void SetResult( JToken json )
-		{ }
 	}
 }
