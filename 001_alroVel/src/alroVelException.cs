@@ -3,16 +3,13 @@ using System;
 namespace alroVel
 {
     /// <summary>
-    /// Exception that carries a dravivioError.
+    /// Exception with the message of a dravivioError.
     /// </summary>
     public class alroVelException : Exception
     {
-        public dravivioError Error { get; private set; }
-
         public alroVelException(dravivioError error)
             : base(error?.Message)
         {
-            Error = error;
         }
     }
 }
