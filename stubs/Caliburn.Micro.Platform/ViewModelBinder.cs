@@ -17,7 +17,7 @@ namespace Caliburn.Micro
         /// Sets the view's DataContext and joins its named elements to the model: a method runs on
         /// the Click of a Button or MenuItem; a property fills a ContentControl (a model gets its
         /// located view), an ItemsControl's ItemsSource, a TextBox's or TextBlock's Text or a
-        /// toggle's IsChecked. "A_B" names the property path "A.B". Then the model learns its view.
+        /// toggle's IsChecked. Then the model learns its view.
         /// </summary>
         public static void Bind(object viewModel, DependencyObject view, object context)
         {
@@ -66,20 +66,19 @@ namespace Caliburn.Micro
                 return;
             }
 
-            string path = name.Replace('_', '.');
-            if (modelType.GetProperty(path.Split('.')[0], BindingFlags.Public | BindingFlags.Instance) == null)
+            if (modelType.GetProperty(name, BindingFlags.Public | BindingFlags.Instance) == null)
                 return;
 
             if (element is ToggleButton)
-                BindingOperations.SetBinding(element, ToggleButton.IsCheckedProperty, new Binding(path) { Mode = BindingMode.TwoWay });
+                BindingOperations.SetBinding(element, ToggleButton.IsCheckedProperty, new Binding(name) { Mode = BindingMode.TwoWay });
             else if (element is ContentControl && !(element is ButtonBase))
-                BindingOperations.SetBinding(element, ContentControl.ContentProperty, new Binding(path) { Converter = ModelToViewConverter.Instance });
+                BindingOperations.SetBinding(element, ContentControl.ContentProperty, new Binding(name) { Converter = ModelToViewConverter.Instance });
             else if (element is ItemsControl)
-                BindingOperations.SetBinding(element, ItemsControl.ItemsSourceProperty, new Binding(path));
+                BindingOperations.SetBinding(element, ItemsControl.ItemsSourceProperty, new Binding(name));
             else if (element is TextBox)
-                BindingOperations.SetBinding(element, TextBox.TextProperty, new Binding(path) { Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
+                BindingOperations.SetBinding(element, TextBox.TextProperty, new Binding(name) { Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
             else if (element is TextBlock)
-                BindingOperations.SetBinding(element, TextBlock.TextProperty, new Binding(path));
+                BindingOperations.SetBinding(element, TextBlock.TextProperty, new Binding(name));
         }
 
         /// <summary>
