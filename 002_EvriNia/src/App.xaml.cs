@@ -36,7 +36,6 @@ namespace EvriNia
             new alroVel.Cache.dravivioURLCache(dravivioApplicationBackend.CreateDataSubdir("Cache"));  // dravivioURLCache.LastInstance
 
             PlatformProvider.Current = new XamlPlatformProvider();
-            container.Instance(container);
             container.Singleton<IEventAggregator, EventAggregator>();
             dravivioApplicationBackend backend = new dravivioApplicationBackend();
             container.Instance(backend);
