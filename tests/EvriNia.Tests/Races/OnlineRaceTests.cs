@@ -13,6 +13,7 @@ using alroVel.User;
 using EvriNia.Tests.Activities;
 using EvriNia.Tests.Api;
 using EvriNia.Tests.Routes;
+using EvriNia.Tests.Training;
 using EvriNia.OnlineRaces;
 using Xunit;
 
@@ -127,8 +128,7 @@ namespace EvriNia.Tests.Races
             // rides; a confirmation before the finish is refused.
             training.Begin();
             Assert.True(training.IsStarted);
-            for (int i = 0; i < 20; i++)
-                training.Tick();
+            TrainingTests.Ride(training, 20);
             dravivioOnlineRider rider = null;
             Assert.True(SpinWait.SpinUntil(() => (rider = manager.GetFreshRace(2).Result.GetRiderById(user.Id)).RideTime == 20, 5000));
             Assert.Equal((dravivioOnlineRiderStatus.StatusAlmostLive, racer.ElapsedDistance), (rider.Status, rider.Distance));

@@ -7,6 +7,7 @@ using alroVel.Device;
 using alroVel.Training.AR;
 using alroVel.User;
 using EvriNia.Tests.Activities;
+using EvriNia.Tests.Training;
 using Xunit;
 
 namespace EvriNia.Tests.Routes
@@ -33,16 +34,16 @@ namespace EvriNia.Tests.Routes
             rider.ValueChanged += (sender, value) => values.Add(value);
 
             rider.Start();
-            double flat = RouteTests.Trainer(user, dravivioAttribute.Speed);
+            double flat = TrainingTests.Trainer(user, dravivioAttribute.Speed);
             rider.SetSlope(8);
-            Assert.True(RouteTests.Trainer(user, dravivioAttribute.Speed) < flat / 2);
+            Assert.True(TrainingTests.Trainer(user, dravivioAttribute.Speed) < flat / 2);
             rider.SetPower(250);
             Assert.Contains(values, v => v.Attribute == dravivioAttribute.Power && v.Value == 250);
 
             File.WriteAllText(rider.MainActivityFile, RecordedRide);
             rider.Stop();
             rider.Stop();
-            Assert.Equal(100, RouteTests.Trainer(user, dravivioAttribute.Power));
+            Assert.Equal(100, TrainingTests.Trainer(user, dravivioAttribute.Power));
             Assert.Equal(new[] { 200f, float.NaN, 210f }, rider.MainActivity.GetTimeseries(dravivioAttribute.Power).Values);
             Assert.False(File.Exists(rider.MainActivityFile));
             // Ridden on the simulator: not kept.

@@ -10,6 +10,7 @@ using alroVel.Training.Profile;
 using alroVel.User;
 using EvriNia.Tests.Activities;
 using EvriNia.Tests.Api;
+using EvriNia.Tests.Training;
 using Xunit;
 
 namespace EvriNia.Tests.Routes
@@ -34,11 +35,6 @@ namespace EvriNia.Tests.Routes
             Assert.False(training.IsStarted);
         }
 
-        internal static double Trainer(dravivioUser user, dravivioAttribute attribute)
-        {
-            return user.DeviceManager.Trainer.ResistanceControllerDevice.GetCurrectValueByAttribute(attribute).Value;
-        }
-
         [Fact]
         public async Task Route_IsFoundDownloadedAndSynchronized_AndItsRideSendsTheSlopeUnderTheRiderToTheTrainer()
         {
@@ -61,16 +57,15 @@ namespace EvriNia.Tests.Routes
             dravivioTrainingProfileLocalUser rider = new dravivioTrainingProfileLocalUser(training, user, null);
             training.AddMember(rider);
             training.Begin();
-            for (int i = 0; i < 20; i++)
-                training.Tick();
-            double flat = Trainer(user, dravivioAttribute.Speed);
+            TrainingTests.Ride(training, 20);
+            double flat = TrainingTests.Trainer(user, dravivioAttribute.Speed);
             Assert.Equal(0, rider.Slope);
             Assert.Equal(rider.ElapsedDistance / 10, rider.VideoTime, 6);
             while (rider.ElapsedDistance < 600)
                 training.Tick();
             training.Tick();
             Assert.Equal(6, rider.Slope, 3);
-            Assert.True(Trainer(user, dravivioAttribute.Speed) < flat / 2);
+            Assert.True(TrainingTests.Trainer(user, dravivioAttribute.Speed) < flat / 2);
             Assert.Equal(50 + 350 * (rider.ElapsedDistance - 500) / 1000, rider.VideoTime, 6);
 
             RideToTheEnd(training);

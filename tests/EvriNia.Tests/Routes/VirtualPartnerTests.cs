@@ -10,6 +10,7 @@ using alroVel.Training.Profile;
 using alroVel.Training.VirtualPartner;
 using alroVel.User;
 using EvriNia.Tests.Activities;
+using EvriNia.Tests.Training;
 using Xunit;
 using Filter = alroVel.Route.RouteRecords.dravivioApiOperationGetRouteRecords.Filter;
 
@@ -70,8 +71,7 @@ namespace EvriNia.Tests.Routes
                 await Task.Delay(50);
 
             training.Begin();
-            for (int i = 0; i < 50; i++)
-                training.Tick();
+            TrainingTests.Ride(training, 50);
             Assert.Equal((500.0, 10.0), (partner.ElapsedDistance, partner.Speed));
             RouteTests.RideToTheEnd(training);
             Assert.Equal((2000.0, true), (partner.ElapsedDistance, partner.InFinish));

@@ -26,13 +26,13 @@ namespace EvriNia.Tests.Training
     [Collection("Backend")]
     public class TrainingTests
     {
-        private static void Ride(dravivioTraining training, int seconds)
+        internal static void Ride(dravivioTraining training, int seconds)
         {
             for (int i = 0; i < seconds; i++)
                 training.Tick();
         }
 
-        private static double Trainer(dravivioUser user, dravivioAttribute attribute)
+        internal static double Trainer(dravivioUser user, dravivioAttribute attribute)
         {
             return user.DeviceManager.Trainer.ResistanceControllerDevice.GetCurrectValueByAttribute(attribute).Value;
         }
