@@ -139,7 +139,8 @@ namespace alroVel.Activity.Statistic
             int interval = act.Timeseries.Count > 0 ? act.Timeseries[0].Interval : 1;
             float[] power = Slice(act.GetTimeseries(dravivioAttribute.Power), from, to);
             float[] speed = Slice(act.GetTimeseries(dravivioAttribute.Speed), from, to);
-            // A missing value counts as no power in the work and the averages, but not as coasting.
+            // A missing value counts as no power in the work, the normalized power and the peaks, but
+            // not as coasting.
             float[] watts = power.Select(w => float.IsNaN(w) ? 0 : w).ToArray();
             int zero = power.Count(w => w <= 0);
             PowerSum = watts.Sum(w => (double)w) * interval;

@@ -462,8 +462,8 @@ namespace alroVel.Training.Member
         }
 
         /// <summary>
-        /// Speed and distance of a main part without a route: the speed of a typical rider at the
-        /// power read, on the slope, over the seconds since the last call.
+        /// Speed and distance of the main part: the speed of a typical rider at the power read, on
+        /// the slope, over the seconds since the last call.
         /// </summary>
         protected void UpdateSpeedAndDistance(double slope)
         {
