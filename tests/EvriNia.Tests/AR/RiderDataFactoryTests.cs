@@ -21,7 +21,7 @@ namespace EvriNia.Tests.AR
             dravivioActivityManager recorder = new dravivioActivityFileBasedManager(await ActivityManagerTests.SignIn("recorder"));
             dravivioActivity ride = ActivityManagerTests.Ride(recorder, DateTime.UtcNow.AddHours(-1), 180);
             await recorder.ImportActivity(ride);
-            dravivioActivityManager viewer = new dravivioActivityFileBasedManager(await ActivityManagerTests.SignIn("viewer"));
+            dravivioActivityManager viewer = new dravivioActivityFileBasedManager(await ActivityManagerTests.SignIn("spectator"));
             Func<Type, string, object> getInstance = IoC.GetInstance;
             IoC.GetInstance = (type, key) => viewer;
             try

@@ -1,4 +1,4 @@
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Threading.Tasks;
 using alroVel;
@@ -30,8 +30,9 @@ namespace EvriNia.Tests.Routes
             File.WriteAllText(rider.MainActivityFile, RecordedRide);
             rider.Init();
             Assert.False(File.Exists(rider.MainActivityFile));
-            List<dravivioDeviceAttributeValue> values = new List<dravivioDeviceAttributeValue>();
-            rider.ValueChanged += (sender, value) => values.Add(value);
+            // Filled from the trainer's timer thread as well.
+            ConcurrentQueue<dravivioDeviceAttributeValue> values = new ConcurrentQueue<dravivioDeviceAttributeValue>();
+            rider.ValueChanged += (sender, value) => values.Enqueue(value);
 
             rider.Start();
             double flat = TrainingTests.Trainer(user, dravivioAttribute.Speed);
