@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using alroVel.Activity.Statistic;
 using alroVel.Api;
+using alroVel.IO;
 using alroVel.Synchronization;
 using alroVel.User;
 
@@ -26,7 +27,7 @@ namespace alroVel.Activity
         public dravivioActivityFileBasedManager(dravivioUser user) : base(user)
         {
             dir = user.DataDir.CreateSubdirectory("Activities");
-            string listFile = Path.Combine(user.DataDir.FullName, "Activities.json");
+            string listFile = user.DataDir.CreateFileName("Activities.json");
 
             dravivioActivityInfoSynchronizer synchronizer = new dravivioActivityInfoSynchronizer();
             synchronizer.ActivitiesRemoved += Synchronizer_ActivitiesRemoved;
@@ -160,7 +161,7 @@ namespace alroVel.Activity
             if (activity.Id == 0)
                 activity.Id = --lastLocalId;
             if (activity.FileName == null)
-                activity.FileName = Path.Combine(dir.FullName, Guid.NewGuid().ToString("N") + ".json");
+                activity.FileName = dir.CreateFileName(Guid.NewGuid().ToString("N") + ".json");
         }
 
         private void Synchronizer_SynchronizationFinished(dravivioSynchronizer sender, bool success)

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using alroVel.Api;
+using alroVel.IO;
 using alroVel.User;
 
 namespace alroVel.Notification
@@ -58,7 +58,7 @@ namespace alroVel.Notification
 
         private static string GetFileName(dravivioUser user)
         {
-            return Path.Combine(user.DataDir.FullName, "Notifications.json");
+            return user.DataDir.CreateFileName("Notifications.json");
         }
     }
 }

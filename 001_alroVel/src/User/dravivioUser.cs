@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using alroVel.Device;
+using alroVel.IO;
 using alroVel.Synchronization;
 using alroVel.User.Bike;
 using Newtonsoft.Json;
@@ -137,12 +138,12 @@ namespace alroVel.User
 		/// </summary>
 		public static dravivioUser Load( int id )
 		{
-			return dravivioFileLoader<dravivioUser>.LoadJsonFromFile( Path.Combine( GetDataDir( id ).FullName, "User.json" ) );
+			return dravivioFileLoader<dravivioUser>.LoadJsonFromFile( GetDataDir( id ).CreateFileName( "User.json" ) );
 		}
 
 		public void Save()
 		{
-			dravivioFileLoader<dravivioUser>.SaveJsonToFile( Path.Combine( DataDir.FullName, "User.json" ), this );
+			dravivioFileLoader<dravivioUser>.SaveJsonToFile( DataDir.CreateFileName( "User.json" ), this );
 		}
 
 		internal void UpdateDeviceEnvironment()
