@@ -27,7 +27,7 @@ namespace alroVel.Training.NetRace
             TrainingFinished += training => ConfirmEnd();
         }
 
-        public dravivioOnlineRace Race { get; private set; }
+        public new dravivioOnlineRace Race { get; private set; }
 
         /// <summary>
         /// The race's start on this computer's clock.
