@@ -155,15 +155,14 @@ namespace alroVel.Training
                 ElapsedAnyTime++;
                 if (IsStarted)
                     ElapsedTime = ElapsedAnyTime;
-                bool over = IsPartOver();
                 TrainingTimeChanged?.Invoke(this);
-                if (over)
+                if (IsPartOver())
                     EndPart();
             }
         }
 
         /// <summary>
-        /// Asked each second before TrainingTimeChanged; the main part runs until Finish.
+        /// Asked each second after the members have taken it; the main part runs until Finish.
         /// </summary>
         protected virtual bool IsPartOver()
         {

@@ -68,8 +68,11 @@ namespace EvriNia.Tests.Routes
             Assert.True(TrainingTests.Trainer(user, dravivioAttribute.Speed) < flat / 2);
             Assert.Equal(50 + 350 * (rider.ElapsedDistance - 500) / 1000, rider.VideoTime, 6);
 
-            RideToTheEnd(training);
-            Assert.True(rider.InFinish);
+            while (!rider.InFinish)
+                training.Tick();
+            // The ride ends, and records its time, on the second the rider reaches the end.
+            Assert.False(training.IsStarted);
+            Assert.Equal(training.ElapsedTime, rider.Activity.GetTimeseries(dravivioAttribute.Power).Values.Count);
             Assert.Equal((1500.0, 400.0), (rider.ElapsedDistance, rider.VideoTime));
             Assert.Equal(new[] { 1, 1 }, rider.SplitResults.Select(r => r.Position));
             Assert.True(rider.SplitResults[1].TimeMs > rider.SplitResults[0].TimeMs + 300000);

@@ -69,6 +69,8 @@ namespace EvriNia.Tests.Training
             dravivioActivity activity = rider.Activity;
             Assert.Equal(1320, Power(activity).Length);
             Assert.Equal(1200, Power(activity).Count(p => p == 252));
+            // Each segment records its own seconds at its own power.
+            Assert.Equal(60, Power(activity).TakeWhile(p => p == 120).Count());
             Assert.Equal((dravivioTrainingType.FTPTest, "FTP Test"), (activity.TrainingType, activity.ActivityName));
             // 95 % of the 252 W held for the 20 minutes.
             Assert.True(activity.FTPResult.Success);
