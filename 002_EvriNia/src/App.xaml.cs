@@ -46,6 +46,8 @@ namespace EvriNia
             container.Instance(new alroVel.Challenge.dravivioChallengeManager());
             container.Singleton<EvriNia.OnlineRaces.ServerTimeService>();
             container.Instance(new alroVel.Notification.dravivioNotificationManager(backend));
+            container.Singleton<EvriNia.Controls.DialogService>();
+            container.Singleton<alroVel.Logging.GA.TrackerService>();
             dravivioTrialInfoFileStorageManager trialStorage = new dravivioTrialInfoFileStorageManager();
             trialStorage.LoadFromStorage();
             trialStorage.Trial.StartSynchronization(TimeSpan.FromSeconds(dravivioTrialInfo.UPDATE_PERIOD));

@@ -40,5 +40,16 @@ namespace EvriNia.Properties
             get { return (string)this["Session"]; }
             set { this["Session"] = value; }
         }
+
+        /// <summary>
+        /// The activity detail doesn't offer to rate the route.
+        /// </summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("False")]
+        public bool DoNotShowRouteRating
+        {
+            get { return (bool)this["DoNotShowRouteRating"]; }
+            set { this["DoNotShowRouteRating"] = value; }
+        }
     }
 }

@@ -8,6 +8,7 @@ namespace EvriNia.Main
         public enum NotificationType
         {
             Error,
+            Warn,
             Info,
             Hide
         }
@@ -48,6 +49,11 @@ namespace EvriNia.Main
         public static NotificationMessage Error(string text, object source, bool hideOnNavigate)
         {
             return new NotificationMessage(NotificationType.Error, text, source, hideOnNavigate);
+        }
+
+        public static NotificationMessage Warn(string text, object source)
+        {
+            return new NotificationMessage(NotificationType.Warn, text, source, true);
         }
 
         public static NotificationMessage Info(string text)

@@ -4,8 +4,8 @@ using Caliburn.Micro;
 namespace EvriNia.Main
 {
     /// <summary>
-    /// The main window: the menu beside the content that MainNavigateMessage shows, a busy
-    /// indicator and a notification text.
+    /// The main window: the menu beside the content that MainNavigateMessage shows with its right
+    /// bar, a busy indicator and a notification text.
     /// </summary>
     public class ShellViewModel : PropertyChangedBase, IHandle<MainNavigateMessage>, IHandle<MainProgressMessage>, IHandle<NotificationMessage>
     {
@@ -28,7 +28,16 @@ namespace EvriNia.Main
             {
                 _activeContent = value;
                 NotifyOfPropertyChange("ActiveContent");
+                NotifyOfPropertyChange("RightBar");
             }
+        }
+
+        /// <summary>
+        /// The content's own right bar, where it has one.
+        /// </summary>
+        public FrameworkElement RightBar
+        {
+            get { return (_activeContent as IHasRightBar)?.RightBar; }
         }
 
         public bool IsBusy
@@ -54,6 +63,10 @@ namespace EvriNia.Main
 
         public void Handle(MainNavigateMessage message)
         {
+            // Content shown for the first time goes back to the content shown before it.
+            ICanGoBack canGoBack = message.Content?.DataContext as ICanGoBack;
+            if (canGoBack != null && canGoBack.GoBackAction == null && _activeContent != null)
+                canGoBack.GoBackAction = new GoBackAction(_activeContent);
             ActiveContent = message.Content;
             if (_notification != null && _notification.Flag)
                 ShowNotification(null);

@@ -7,6 +7,8 @@ using EvriNia.Properties;
 
 namespace EvriNia.Activities.Detail
 {
+    using Settings = EvriNia.Properties.Settings;  // the user's settings, not the namespace EvriNia.Settings
+
     public class SetRateRouteMessage
     {
         public int RouteId { get; private set; }

@@ -11,6 +11,8 @@ using EvriNia.Training;
 
 namespace EvriNia.Activities.Detail
 {
+    using Settings = EvriNia.Properties.Settings;  // the user's settings, not the namespace EvriNia.Settings
+
     /// <summary>
     /// Shows one ride's detail tabs. Each tab's view comes from GetTabContent, and its data arrives
     /// when the tab sends a RequestContentMessage with the same name.
