@@ -82,6 +82,7 @@ namespace Backend
             app.MapPost("/route/comment", (HttpRequest request, JsonObject body, BackendStore store) =>
                 SignedIn(request, store, user => store.AddComment(user, body) ? Results.Json(new { }) : NoRoute((int)body["routeid"])));
             MapRaces(app);
+            MapWorkouts(app);
             return app;
         }
 

@@ -71,7 +71,7 @@ namespace EvriNia.Tests.Training
             Assert.Equal(1200, Power(activity).Count(p => p == 252));
             // Each segment records its own seconds at its own power.
             Assert.Equal(60, Power(activity).TakeWhile(p => p == 120).Count());
-            Assert.Equal((dravivioTrainingType.FTPTest, "FTP Test"), (activity.TrainingType, activity.ActivityName));
+            Assert.Equal((dravivioTrainingType.FTPTest, "FTP Test", 0), (activity.TrainingType, activity.ActivityName, activity.IntervalId));
             // 95 % of the 252 W held for the 20 minutes.
             Assert.True(activity.FTPResult.Success);
             Assert.Equal((239, 200), (activity.FTPResult.NewValue, activity.FTPResult.OldValue));

@@ -25,6 +25,14 @@ namespace alroVel.Training.Workout
 
         public dravivioWorkout Workout { get; private set; }
 
+        /// <summary>
+        /// Workout for a workout of the backend's, else (read from a file) ZwoWorkout.
+        /// </summary>
+        public override dravivioTrainingType TrainingType
+        {
+            get { return Workout.Id > 0 ? dravivioTrainingType.Workout : dravivioTrainingType.dravivioTrainingTypeZwoWorkout; }
+        }
+
         public dravivioWorkoutSegment CurrentSegment
         {
             get { return Workout.Segments[segmentIndex]; }
