@@ -43,7 +43,7 @@ namespace EvriNia
             container.Instance(backend.Routes);
             container.Instance(new alroVel.Route.RouteVideo.dravivioRouteVideoManager());
             container.Instance(backend.OnlineRaceManager);
-            container.Instance(new alroVel.Challenge.dravivioChallengeManager());
+            container.Instance(new alroVel.Challenge.dravivioChallengeManager(backend));
             container.Singleton<EvriNia.OnlineRaces.ServerTimeService>();
             container.Instance(new alroVel.Notification.dravivioNotificationManager(backend));
             container.Singleton<EvriNia.Controls.DialogService>();

@@ -1,5 +1,5 @@
 // Part of the stand-in for the product's backend server (stubs/Backend): the operations of the
-// online races, the users' notifications and career tasks.
+// online races, the users' notifications, career tasks and challenges.
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
@@ -10,7 +10,7 @@ namespace Backend
     {
         /// <summary>
         /// The races of Races.json with registration and the riders' progress as they send it; each
-        /// user's notifications with their read marks; each user's career tasks.
+        /// user's notifications with their read marks; each user's career tasks and challenges.
         /// </summary>
         private static void MapRaces(WebApplication app)
         {
@@ -31,6 +31,7 @@ namespace Backend
             app.MapPost("/notification/read", (HttpRequest request, JsonObject body, BackendStore store) => SignedIn(request, store, user =>
                 store.ReadNotification(user, (int)body["id"]) ? Results.Json(new { }) : Error(StatusCodes.Status404NotFound, $"No notification {body["id"]}.")));
             app.MapGet("/user/career", (HttpRequest request, BackendStore store) => SignedIn(request, store, user => Results.Json(store.CareerTasks(user))));
+            app.MapGet("/challenge/find", (HttpRequest request, BackendStore store) => SignedIn(request, store, user => Results.Json(store.Challenges(user))));
         }
 
         private static IResult Registration(BackendStore store, BackendUser user, JsonObject body, bool register)

@@ -1,5 +1,5 @@
 // Part of the stand-in for the product's backend server (stubs/Backend): the online races, the
-// users' notifications and career tasks it keeps.
+// users' notifications, career tasks and challenges it keeps.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -159,6 +159,42 @@ namespace Backend
                 CareerTask("ChallengeDistance", 20, false, (int)km.Max(), km.Max() >= 20, "Ride 20 km in one ride."),
                 CareerTask("ChallengeDistanceTotal", 100, true, (int)km.Sum(), km.Sum() >= 100, "Ride 100 km in all."),
                 CareerTask("ChallengePower", 500, false, 0, false, "Climb @@value in one ride."));
+        }
+
+        /// <summary>
+        /// Three challenges of this month (local time) with the user's progress from the activities
+        /// uploaded in it: the distance (km), the climbing along the routes (m) and the rides.
+        /// </summary>
+        public JsonArray Challenges(BackendUser user)
+        {
+            DateTime start = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1), end = start.AddMonths(1);
+            List<JsonObject> rides = activities.Values.Where(a => (int)a["userid"] == user.Id && (DateTime)a["starttime"] >= start && (DateTime)a["starttime"] < end).ToList();
+            return new JsonArray(
+                Challenge(1, "Monthly 300 km", "Ride 300 km in all this month.", start, end, 300, rides.Sum(a => (double)a["distance"]) / 1000),
+                Challenge(2, "Monthly climb", "Climb 1000 m along the routes this month.", start, end, 1000, rides.Sum(Climb)),
+                Challenge(3, "Ten rides", "Ride ten times this month.", start, end, 10, rides.Count));
+        }
+
+        private static JsonObject Challenge(int id, string name, string description, DateTime start, DateTime end, int value, double userValue)
+        {
+            return new JsonObject
+            {
+                ["id"] = id, ["name"] = name, ["description"] = description, ["start"] = start.ToUniversalTime(), ["end"] = end.ToUniversalTime(),
+                ["value"] = value, ["userValue"] = (int)userValue,
+            };
+        }
+
+        /// <summary>
+        /// The rises between the route's points (m) up to the distance the activity rode on it; 0
+        /// for a ride on no route.
+        /// </summary>
+        private double Climb(JsonObject ride)
+        {
+            if (!routes.TryGetValue((int)ride["virtualrouteid"], out JsonObject route))
+                return 0;
+            JsonArray points = route["geometryPoints"].AsArray();
+            return points.Zip(points.Skip(1)).Where(p => (double)p.Second["distance"] <= (double)ride["distance"])
+                .Sum(p => Math.Max(0, (double)p.Second["altitude"] - (double)p.First["altitude"]));
         }
 
         private static JsonObject CareerTask(string type, int value, bool multi, int userValue, bool finished, string description)

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using alroVel;
 using alroVel.Activity;
+using alroVel.Challenge;
 using alroVel.Notification;
 using alroVel.Training;
 using alroVel.User;
@@ -85,6 +86,23 @@ namespace EvriNia.Tests.Notifications
             dravivioUserCareerTask total = tasks.Single(t => t.IsMultiTask);
             Assert.Equal((26, 100), (total.UserValue, total.Value));
             Assert.Equal(1, tasks.Single(t => t.Type == dravivioUserCareerTaskType.Route).Value);
+        }
+
+        [Fact]
+        public async Task Challenges_Load_WithTheProgressOfTheUploadedRides()
+        {
+            dravivioUser user = await ActivityManagerTests.SignIn("challenger");
+            dravivioChallengeManager manager = new dravivioChallengeManager(new dravivioApplicationBackend() { LoggedUser = user });
+            dravivioActivityManager activities = new dravivioActivityFileBasedManager(user);
+            dravivioActivity lake = ActivityManagerTests.Ride(activities, DateTime.Now, 150);
+            lake.VirtualRouteId = 1;
+            lake.Distance = 1500;
+            await activities.ImportActivity(lake);
+
+            Assert.Equal(new[] { (1, 300), (2, 1000), (1, 10) }, (await manager.GetChallenges()).Select(c => (c.UserValue, c.Value)));
+            dravivioChallenge climb = await manager.GetChallenge(2);
+            Assert.Equal("Monthly climb", climb.Name);
+            Assert.InRange(DateTime.Now, climb.Start, climb.End);
         }
     }
 }
