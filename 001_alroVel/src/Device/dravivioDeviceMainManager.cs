@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using alroVel.Device.Mock;
 using alroVel.Device.Settings;
 using alroVel.Device.Trainer;
@@ -8,8 +9,9 @@ using alroVel.Device.WinBLE;
 namespace alroVel.Device
 {
     /// <summary>
-    /// The devices of one user: the trainer, which is the program's simulator, and the sensors
-    /// that the Windows BLE manager finds and creates.
+    /// The devices of one user: the trainer and the sensors. The trainer is the program's
+    /// simulator until the Windows BLE manager finds one of the selected type; that manager looks
+    /// for the sensors and for the selected trainer, and creates what it finds.
     /// </summary>
     public class dravivioDeviceMainManager : IDisposable
     {
@@ -19,6 +21,7 @@ namespace alroVel.Device
         public static readonly dravivioTrainerType MockTrainerType = new dravivioTrainerType() { Id = -1, Name = "Simulator" };
 
         private readonly dravivioDeviceMock mock;
+        private dravivioTrainerType selectedTrainerType;
 
         public dravivioDeviceMainManager()
         {
@@ -47,10 +50,36 @@ namespace alroVel.Device
             get { return (Trainer.IsMock ? new dravivioDevice[] { mock } : new dravivioDevice[0]).Concat(WinBleManager.Devices).ToArray(); }
         }
 
+        /// <summary>
+        /// Makes a trainer of that type the trainer: one created already, else the simulator until
+        /// the scan finds one. Null selects the simulator.
+        /// </summary>
+        public void SelectTrainer(dravivioTrainerType trainerType)
+        {
+            selectedTrainerType = trainerType;
+            dravivioDevice device = WinBleManager.Devices.FirstOrDefault(d => trainerType != null && d.DeviceInfo.RepresentedTrainerInfo == trainerType);
+            Trainer = device == null ? new dravivioDeviceTrainer(MockTrainerType, mock) : new dravivioDeviceTrainer(trainerType, device);
+            if (device == null && trainerType != null)
+                ScanFor(trainerType);
+        }
+
+        /// <summary>
+        /// Starts the scan, or tries again a second later while another scan runs.
+        /// </summary>
+        private void ScanFor(dravivioTrainerType trainerType)
+        {
+            if (!WinBleManager.ScanForNewDevices(trainerType) && WinBleManager.ScanInProgress && selectedTrainerType == trainerType)
+                Task.Delay(1000).ContinueWith(t => ScanFor(trainerType));
+        }
+
         private void WinBleManager_DeviceDiscoverFinished(dravivioDeviceManager manager)
         {
             foreach (dravivioDeviceInfo info in manager.DiscoveredDevices)
-                manager.CreateDevice(info);
+            {
+                dravivioDevice device = manager.CreateDevice(info);
+                if (device != null && info.IsTrainer && info.RepresentedTrainerInfo == selectedTrainerType)
+                    Trainer = new dravivioDeviceTrainer(selectedTrainerType, device);
+            }
         }
 
         public void Dispose()

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using alroVel.Device;
+using alroVel.Device.Trainer;
 using alroVel.IO;
 using alroVel.Synchronization;
 using alroVel.User.Bike;
@@ -74,6 +75,21 @@ namespace alroVel.User
 		}
 
 		/// <summary>
+		/// The catalog id of the trainer type the user chose, kept here only; 0: none.
+		/// </summary>
+		[dravivioSynchronizationMark( false )]
+		public int TrainerTypeId { get; set; }
+
+		/// <summary>
+		/// The catalog's trainer type the user chose; null: none (the simulator).
+		/// </summary>
+		[JsonIgnore]
+		public dravivioTrainerType TrainerType
+		{
+			get { return dravivioApplicationBackend.LastInstance.TrainerManager.AllAvailableTrainerTypes.FirstOrDefault( t => t.Id == TrainerTypeId ); }
+		}
+
+		/// <summary>
 		/// A user without a paid subscription.
 		/// </summary>
 		[JsonIgnore]
@@ -83,8 +99,8 @@ namespace alroVel.User
 		}
 
 		/// <summary>
-		/// The user's trainer and sensors, created at the first use; the trainers read the rider's
-		/// and the bike's weights from its environment.
+		/// The user's trainer and sensors, created at the first use with the chosen trainer type;
+		/// the trainers read the rider's and the bike's weights from its environment.
 		/// </summary>
 		[JsonIgnore]
 		public dravivioDeviceMainManager DeviceManager
@@ -94,6 +110,8 @@ namespace alroVel.User
 				if ( deviceManager == null )
 				{
 					deviceManager = new dravivioDeviceMainManager();
+					if ( TrainerTypeId != 0 )
+						deviceManager.SelectTrainer( TrainerType );
 					UpdateDeviceEnvironment();
 				}
 				return deviceManager;
@@ -139,6 +157,16 @@ namespace alroVel.User
 		public static dravivioUser Load( int id )
 		{
 			return dravivioFileLoader<dravivioUser>.LoadJsonFromFile( GetDataDir( id ).CreateFileName( "User.json" ) );
+		}
+
+		/// <summary>
+		/// Keeps the trainer type (null: none) with the user and makes it the device manager's.
+		/// </summary>
+		public void SelectTrainer( dravivioTrainerType trainerType )
+		{
+			TrainerTypeId = trainerType?.Id ?? 0;
+			Save();
+			DeviceManager.SelectTrainer( trainerType );
 		}
 
 		public void Save()

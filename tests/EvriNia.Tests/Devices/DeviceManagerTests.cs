@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using alroVel;
 using alroVel.Device;
@@ -97,6 +98,28 @@ namespace EvriNia.Tests.Devices
         }
 
         [Fact]
+        public void MainManager_RidesOnTheSelectedTrainerOnceTheScanFindsIt_ElseOnTheSimulator()
+        {
+            Dictionary<string, dravivioDeviceWinBleInfo> found = (Dictionary<string, dravivioDeviceWinBleInfo>)typeof(dravivioDeviceWinBleHWController)
+                .GetField("infos", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dravivioDeviceWinBleHWController.Instance);
+            dravivioDeviceWinBleInfo kickr = Info("00000000000D", "KICKR", BleApi.GUID_POWER, BleApi.GUID_KICKER);
+            found.Add(kickr.DeviceID.IDValue, kickr);
+            dravivioTrainerType wahoo = Type(dravivioTrainerTypeClass.WAHOO_SMART1);
+            using (dravivioDeviceMainManager devices = new dravivioDeviceMainManager())
+            {
+                devices.SelectTrainer(wahoo);
+                Assert.True(devices.Trainer.IsMock);
+                Assert.True(SpinWait.SpinUntil(() => devices.Trainer.TrainerType == wahoo, 10000));
+                Assert.IsType<dravivioDeviceWinBleKickr>(devices.Trainer.ResistanceControllerDevice);
+                devices.SelectTrainer(null);
+                Assert.True(devices.Trainer.IsMock);
+                devices.SelectTrainer(wahoo);
+                Assert.IsType<dravivioDeviceWinBleKickr>(devices.Trainer.ResistanceControllerDevice);
+            }
+            found.Remove(kickr.DeviceID.IDValue);
+        }
+
+        [Fact]
         public void MockTrainer_YieldsTheTargetPowerOrTheRidersPowerAtTheSlope()
         {
             using (dravivioDeviceMainManager devices = new dravivioDeviceMainManager())
@@ -139,6 +162,8 @@ namespace EvriNia.Tests.Devices
             Assert.Equal(dravivioTrainerTypeClass.CYCLEOPS_POWERBEAM, converter.Convert(dravivioDeviceTrainerType.PowerBeamPro).TrainerClass);
             Assert.Null(converter.Convert(dravivioDeviceTrainerType.PowerMeter));
             Assert.Null(converter.Convert(dravivioDeviceTrainerType.Mock));
+            Assert.All(new[] { dravivioTrainerTypeClass.TACX_SMART1, dravivioTrainerTypeClass.KINETIC_SMART, dravivioTrainerTypeClass.ELITE_SMART1, dravivioTrainerTypeClass.ELITE_POWER1, dravivioTrainerTypeClass.POWERMETER_GENERAL },
+                c => Assert.Contains(new dravivioTrainerManager().AllAvailableTrainerTypes, t => t.TrainerClass == c));
         }
     }
 }

@@ -1,8 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using alroVel;
 using alroVel.Api;
+using alroVel.Device.Trainer;
 using alroVel.User;
 using EvriNia.Tests.Api;
 using Xunit;
@@ -51,6 +53,23 @@ namespace EvriNia.Tests.User
             dravivioApiOperationGetUser refused = new dravivioApiOperationGetUser(new dravivioUser() { Session = "not a session" });
             await refused.Start();
             Assert.Throws<dravivioApiDisconnectedException>(() => refused.ThrowExceptionIfError());
+        }
+
+        [Fact]
+        public async Task TrainerType_IsKeptForTheUser_WhoRidesTheSimulatorUntilItIsFound()
+        {
+            dravivioApplicationBackend backend = new dravivioApplicationBackend();
+            dravivioUsersManager users = new dravivioUsersManager(backend);
+            await users.SignIn("tess", "secret");
+            Assert.Null(users.LoggedUser.TrainerType);
+            Assert.True(users.LoggedUser.DeviceManager.Trainer.IsMock);
+
+            dravivioTrainerType tacx = backend.TrainerManager.AllAvailableTrainerTypes.Single(t => t.TrainerClass == dravivioTrainerTypeClass.TACX_SMART1);
+            users.LoggedUser.SelectTrainer(tacx);
+            Assert.True(await users.Resume(users.LoggedUser.Session));
+            Assert.Equal(tacx.Id, users.LoggedUser.TrainerType?.Id);
+            // The scan finds no trainer here.
+            Assert.True(users.LoggedUser.DeviceManager.Trainer.IsMock);
         }
     }
 }

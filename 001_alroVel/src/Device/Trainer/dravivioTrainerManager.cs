@@ -6,13 +6,22 @@ namespace alroVel.Device.Trainer
 {
     /// <summary>
     /// The trainer catalog: one entry for each model of the older trainer list that has a catalog
-    /// id, named after it and put in the family its driver serves.
+    /// id, named after it and put in the family its driver serves, and one for each family that
+    /// list has no model of.
     /// </summary>
     public class dravivioTrainerManager
     {
         private readonly dravivioTrainerType[] trainerTypes = Enum.GetValues(typeof(dravivioDeviceTrainerType)).Cast<dravivioDeviceTrainerType>()
             .Select(t => new dravivioTrainerType() { Id = dravivioDeviceTrainerTypeConverter.ConvertToId(t), Name = t.ToString().Replace('_', ' '), TrainerClass = ClassOf(t) })
-            .Where(t => t.Id > 0).ToArray();
+            .Where(t => t.Id > 0)
+            .Concat(new[]
+            {
+                new dravivioTrainerType() { Id = 140, Name = "Elite Smart", TrainerClass = dravivioTrainerTypeClass.ELITE_SMART1 },
+                new dravivioTrainerType() { Id = 141, Name = "Elite Power", TrainerClass = dravivioTrainerTypeClass.ELITE_POWER1 },
+                new dravivioTrainerType() { Id = 142, Name = "Kinetic Smart", TrainerClass = dravivioTrainerTypeClass.KINETIC_SMART },
+                new dravivioTrainerType() { Id = 143, Name = "Tacx Smart", TrainerClass = dravivioTrainerTypeClass.TACX_SMART1 },
+                new dravivioTrainerType() { Id = 144, Name = "Power meter", TrainerClass = dravivioTrainerTypeClass.POWERMETER_GENERAL }
+            }).ToArray();
 
         public IEnumerable<dravivioTrainerType> AllAvailableTrainerTypes
         {
