@@ -4,8 +4,6 @@ using System.Reflection;
 using System.Windows;
 using Caliburn.Micro;
 using alroVel;
-using alroVel.AR;
-using alroVel.Activity;
 using alroVel.User;
 using alroVel.Trial;
 using EvriNia.Main;
@@ -36,30 +34,11 @@ namespace EvriNia
             new alroVel.Cache.dravivioURLCache(dravivioApplicationBackend.CreateDataSubdir("Cache"));  // dravivioURLCache.LastInstance
 
             PlatformProvider.Current = new XamlPlatformProvider();
-            container.Singleton<IEventAggregator, EventAggregator>();
-            dravivioApplicationBackend backend = new dravivioApplicationBackend();
-            container.Instance(backend);
-            container.Instance(new dravivioARDataManager());
-            container.Instance(backend.Routes);
-            container.Instance(new alroVel.Route.RouteVideo.dravivioRouteVideoManager());
-            container.Instance(backend.OnlineRaceManager);
-            container.Instance(new alroVel.Challenge.dravivioChallengeManager(backend));
-            container.Singleton<EvriNia.OnlineRaces.ServerTimeService>();
-            container.Instance(new alroVel.Notification.dravivioNotificationManager(backend));
-            container.Singleton<EvriNia.Controls.DialogService>();
-            container.Singleton<alroVel.Logging.GA.TrackerService>();
             dravivioTrialInfoFileStorageManager trialStorage = new dravivioTrialInfoFileStorageManager();
             trialStorage.LoadFromStorage();
             trialStorage.Trial.StartSynchronization(TimeSpan.FromSeconds(dravivioTrialInfo.UPDATE_PERIOD));
             container.Instance(trialStorage.Trial);  // keeps the trial and its timer alive
-            dravivioUsersManager usersManager = new dravivioUsersManager(backend);
-            container.Instance(usersManager);
-            container.Handler<dravivioActivityManager>(c => usersManager.ActivityManager);  // the signed-in user's
-            container.Singleton<MenuViewModel>();
-            container.Singleton<ShellViewModel>();
-            IoC.GetInstance = container.GetInstance;
-            IoC.GetAllInstances = service => container.GetAllInstances(service, null);
-            IoC.BuildUp = container.BuildUp;
+            dravivioUsersManager usersManager = AppServices.Register(container, new dravivioApplicationBackend());
 
             ShellView shell = new ShellView();
             ViewModelBinder.Bind(container.GetInstance<ShellViewModel>(), shell, null);

@@ -4,6 +4,7 @@ using System.Linq;
 using alroVel.Activity.Statistic;
 using alroVel.Training;
 using alroVel.User;
+using alroVel.Workout;
 using Newtonsoft.Json;
 
 namespace alroVel.Activity
@@ -75,6 +76,12 @@ namespace alroVel.Activity
         /// </summary>
         [JsonIgnore]
         public dravivioActivityPedalData PedalData { get; } = new dravivioActivityPedalData();
+
+        /// <summary>
+        /// The planned workout of a workout ride; kept during the ride only, not stored.
+        /// </summary>
+        [JsonIgnore]
+        public dravivioWorkout Workout { get; set; }
 
         [JsonIgnore]
         public dravivioUser Owner { get; set; }

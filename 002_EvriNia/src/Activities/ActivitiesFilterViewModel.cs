@@ -1,6 +1,7 @@
 using Caliburn.Micro;
 using System;
 using alroVel.Device;
+using EvriNia.Activities.Messages;
 
 namespace EvriNia.Activities
 {

@@ -1,18 +1,20 @@
 using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls.Primitives;
 
 namespace EvriNia.Controls
 {
     /// <summary>
-    /// The model of a view whose tab control shows the content of each tab by its name (the
-    /// view binds a tab's content to [name] and the selected tab's Tag to SelectedTab).
+    /// The model of a view whose tab control, named "Tabs", shows each tab's content by its name:
+    /// a tab's Tag is its name and its content is bound to [name].
     /// </summary>
     public abstract class TabControlViewModel : SubscribedViewModelBase
     {
         private readonly Dictionary<string, object> _contents = new Dictionary<string, object>();
-        private string _selectedTab;
 
         /// <summary>
-        /// The content of a tab, made once when the view first shows the tab.
+        /// The content of a tab, made once when the view first asks for it.
         /// </summary>
         public object this[string tabName]
         {
@@ -25,21 +27,12 @@ namespace EvriNia.Controls
             }
         }
 
-        public string SelectedTab
-        {
-            get { return _selectedTab; }
-            set
-            {
-                _selectedTab = value;
-                NotifyOfPropertyChange("SelectedTab");
-            }
-        }
-
         protected abstract object GetTabContent(string tabName);
 
         public void SwitchTab(string tabName)
         {
-            SelectedTab = tabName;
+            Selector tabs = (Selector)((FrameworkElement)GetView()).FindName("Tabs");
+            tabs.SelectedItem = tabs.Items.OfType<FrameworkElement>().First(tab => (string)tab.Tag == tabName);
         }
     }
 }

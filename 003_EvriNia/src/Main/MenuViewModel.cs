@@ -1,5 +1,7 @@
+using System.Windows;
 using Caliburn.Micro;
 using alroVel.User;
+using EvriNia.Activities;
 using EvriNia.User;
 
 namespace EvriNia.Main
@@ -64,10 +66,21 @@ namespace EvriNia.Main
 
         public void Activities()
         {
+            Navigate(new ActivitiesViewModel());
         }
 
         public void Settings()
         {
+        }
+
+        /// <summary>
+        /// Shows the screen of a view model: its view, bound to it.
+        /// </summary>
+        private void Navigate(object viewModel)
+        {
+            FrameworkElement view = (FrameworkElement)ViewLocator.LocateForModel(viewModel);
+            ViewModelBinder.Bind(viewModel, view, null);
+            _messenger.PublishOnUIThread(new MainNavigateMessage(view));
         }
 
         /// <summary>

@@ -49,6 +49,7 @@ namespace alroVel.Training.Workout
             base.training_TrainingStarted(training);
             mainActivity.TrainingType = training.TrainingType;
             mainActivity.IntervalId = Workout.Id;
+            mainActivity.Workout = Workout;
         }
     }
 }

@@ -9,7 +9,7 @@ namespace EvriNia.Activities.Detail
     /// Detail page that hosts the activity chart; it asks for its content on load and builds the
     /// chart when the activity arrives.
     /// </summary>
-    public class GraphPageViewModel : SubscribedViewModelBase, IHandle<SetActivityMessage>
+    public class GraphPageViewModel : SubscribedViewModelBase, IHandle<Messages.SetActivityMessage>
     {
         private StaticGraphViewModel _graph;
 
@@ -34,14 +34,14 @@ namespace EvriNia.Activities.Detail
 
             // Asks the owner of the page to send the "graph" content, which comes back as a
             // SetActivityMessage.
-            _messenger.PublishOnUIThread(new RequestContentMessage("graph"));
+            _messenger.PublishOnUIThread(new Messages.RequestContentMessage("graph"));
         } //DoLoad()
 
         #endregion
 
-        #region IHandle<SetActivityMessage> Members
+        #region IHandle<Messages.SetActivityMessage> Members
 
-        public void Handle(SetActivityMessage message)
+        public void Handle(Messages.SetActivityMessage message)
         {
             // An activity with no timeseries has nothing to plot, so Graph stays as it was (null
             // on first load).

@@ -23,7 +23,7 @@ namespace EvriNia.Activities.Detail
     /// <summary>
     /// Ranked results table for an online race, filled once SetOnlineResultsMessage arrives.
     /// </summary>
-    public class OnlineResultsViewModel : SubscribedViewModelBase, IHandle<SetOnlineResultsMessage>
+    public class OnlineResultsViewModel : SubscribedViewModelBase, IHandle<Messages.SetOnlineResultsMessage>
     {
         private readonly dravivioOnlineRaceManager manager;
         private bool _hasUserResult;
@@ -74,14 +74,14 @@ namespace EvriNia.Activities.Detail
 
             // Requests the "onlineResults" content as soon as the page subscribes, so the handler
             // is registered before the reply comes.
-            _messenger.PublishOnUIThread(new RequestContentMessage("onlineResults"));
+            _messenger.PublishOnUIThread(new Messages.RequestContentMessage("onlineResults"));
         }
 
         /// <summary>
         /// async void, so an exception from GetFreshRace is not caught here and the progress
         /// indicator stays shown.
         /// </summary>
-        public async void Handle(SetOnlineResultsMessage message)
+        public async void Handle(Messages.SetOnlineResultsMessage message)
         {
             _messenger.PublishOnUIThread(MainProgressMessage.Show);
             var race = await manager.GetFreshRace(message.Activity.NetRaceID);
@@ -125,9 +125,8 @@ namespace EvriNia.Activities.Detail
                     rider = dnf.First(f => f.UserId == loggedUser.Id);
                 }
 
-                // Only a finisher gets a real rank, e.g. third fastest gives 3; every other status
-                // shows rank 1.
-                var rank = rider.Status == dravivioOnlineRiderStatus.StatusFinished ? finished.ToList().IndexOf(rider) + 1 : 1;
+                // The rank the rider has in the results list, e.g. third fastest gives 3.
+                var rank = finished.Concat(finishedAlmostLive).Concat(dnf).ToList().IndexOf(rider) + 1;
                 var avatar = rider.UserAvatarURL;
                 var country = rider.UserCountryCode;
                 var userName = rider.UserName;

@@ -25,7 +25,7 @@ namespace EvriNia.Activities.Detail
     /// Form to rate and comment on a ridden route; the route and the callback come in with
     /// SetRateRouteMessage.
     /// </summary>
-    public class RateRouteViewModel : SubscribedViewModelBase, IHandle<SetRateRouteMessage>
+    public class RateRouteViewModel : SubscribedViewModelBase, IHandle<Messages.SetRateRouteMessage>
     {
         private const int COMMENT_LENGTH_LIMIT = 2000;
 
@@ -96,7 +96,7 @@ namespace EvriNia.Activities.Detail
         {
             base.DoLoad();
 
-            _messenger.PublishOnUIThread(new RequestContentMessage("rating"));
+            _messenger.PublishOnUIThread(new Messages.RequestContentMessage("rating"));
         }
 
         /// <summary>
@@ -116,7 +116,7 @@ namespace EvriNia.Activities.Detail
             _messenger.PublishOnUIThread(result ? NotificationMessage.Info(Resources.txtCommentAdded) : NotificationMessage.Error(Resources.txtCommentError));
         }
 
-        public void Handle(SetRateRouteMessage message)
+        public void Handle(Messages.SetRateRouteMessage message)
         {
             routeId = message.RouteId;
             ratingCompletedAction = message.RatingCompletedAction;

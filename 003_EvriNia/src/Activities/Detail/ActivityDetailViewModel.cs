@@ -17,7 +17,7 @@ namespace EvriNia.Activities.Detail
     /// Shows one ride's detail tabs. Each tab's view comes from GetTabContent, and its data arrives
     /// when the tab sends a RequestContentMessage with the same name.
     /// </summary>
-    public class ActivityDetailViewModel : TabControlViewModel, ICanGoBack, IHandle<RequestContentMessage>
+    public class ActivityDetailViewModel : TabControlViewModel, ICanGoBack, IHandle<Messages.RequestContentMessage>
     {
         /// <summary>
         /// These names link GetTabContent to Handle, so a new tab needs a case in both.
@@ -33,6 +33,8 @@ namespace EvriNia.Activities.Detail
         public const string GRAPH = "graph";
 
         public const string ZONES_LAPS = "zones";
+
+        public const string ONLINE_RESULTS = "onlineResults";
         
         private bool _ratinEnabled;
 
@@ -65,6 +67,11 @@ namespace EvriNia.Activities.Detail
             }
         }
         
+        /// <summary>
+        /// The online results tab is shown for race rides only.
+        /// </summary>
+        public bool OnlineResultsEnabled => Activity.NetRaceID != 0;
+
         public bool FromRouteTraining
         {
             get => _fromRouteTraining;
@@ -88,14 +95,14 @@ namespace EvriNia.Activities.Detail
             }
         }
         
-        public void Handle(RequestContentMessage message)
+        public void Handle(Messages.RequestContentMessage message)
         {
             switch (message.Name)
             {
                 case RATING:
                     // SwitchTab is passed along so the rating content can move the control to
                     // another tab.
-                    _messenger.PublishOnUIThread(new SetRateRouteMessage(Activity.VirtualRouteId, SwitchTab));
+                    _messenger.PublishOnUIThread(new Messages.SetRateRouteMessage(Activity.VirtualRouteId, SwitchTab));
                     break;
                 case SUMMARY:
                     _messenger.PublishOnUIThread(CreateActivitySummary());
@@ -107,10 +114,13 @@ namespace EvriNia.Activities.Detail
                     _messenger.PublishOnUIThread(CreatePeakSurges());
                     break;
                 case GRAPH:
-                    _messenger.PublishOnUIThread(new SetActivityMessage(Activity));
+                    _messenger.PublishOnUIThread(new Messages.SetActivityMessage(Activity));
                     break;
                 case ZONES_LAPS:
                     _messenger.PublishOnUIThread(CreateZonesLaps());
+                    break;
+                case ONLINE_RESULTS:
+                    _messenger.PublishOnUIThread(new Messages.SetOnlineResultsMessage(Activity));
                     break;
             }
         }
@@ -131,6 +141,8 @@ namespace EvriNia.Activities.Detail
                     return new GraphPageView();
                 case ZONES_LAPS:
                     return new ZonesLapsView();
+                case ONLINE_RESULTS:
+                    return new OnlineResultsView();
             }
 
             // Unknown names are logged and get no content.
@@ -138,7 +150,7 @@ namespace EvriNia.Activities.Detail
             return null;
         }
 
-        private SetSummaryMessage CreateActivitySummary()
+        private Messages.SetSummaryMessage CreateActivitySummary()
         {
             object ftpViewModel = null;
 
@@ -147,22 +159,22 @@ namespace EvriNia.Activities.Detail
             if (Activity.FTPResult != null)
                 ftpViewModel = new FtpTestResultViewModel(Activity.FTPResult);
 
-            return new SetSummaryMessage(
+            return new Messages.SetSummaryMessage(
                 Activity.StartTime.Date.ToShortDateString(),
                 Activity.StartTime.ToShortTimeString(),
                 Activity.DurationPrecise,
                 Activity.Distance,
                 (float)Activity.Statistic.Work,
                 Activity.GetAverageValue(dravivioAttribute.Power),
-                Activity.GetAverageValue(dravivioAttribute.HeartRate),
                 Activity.GetAverageValue(dravivioAttribute.Cadence),
                 Activity.GetAverageValue(dravivioAttribute.Speed),
+                Activity.GetAverageValue(dravivioAttribute.HeartRate),
                 ftpViewModel);
         }
 
-        private SetPowerWorkMessage CreateActivityPowerWork()
+        private Messages.SetPowerWorkMessage CreateActivityPowerWork()
         {
-            return new SetPowerWorkMessage(
+            return new Messages.SetPowerWorkMessage(
                 Activity.GetAverageValue(dravivioAttribute.Power),
                 Activity.GetMaxValue(dravivioAttribute.Power),
                 Activity.Statistic.NormalizedPower,
@@ -174,17 +186,18 @@ namespace EvriNia.Activities.Detail
                 Activity.Statistic.TSS);
         }
 
-        private SetZonesLapsMessage CreateZonesLaps()
+        private Messages.SetZonesLapsMessage CreateZonesLaps()
         {
-            return new SetZonesLapsMessage(
+            return new Messages.SetZonesLapsMessage(
                 Activity.Statistic.HeartRateZonesStatistic,
                 Activity.Statistic.PowerZonesStatistic,
+                (int)Activity.DurationPrecise.TotalSeconds,
                 Activity.Laps.ToArray());
         }
         
-        private SetPeakSurgesMessage CreatePeakSurges()
+        private Messages.SetPeakSurgesMessage CreatePeakSurges()
         {
-            return new SetPeakSurgesMessage(Activity);
+            return new Messages.SetPeakSurgesMessage(Activity.Statistic.PowerPeaks, Activity.Statistic.PowerSurges);
         }
 
         public void TabControlLoaded(MetroAnimatedTabControl tabControl)
