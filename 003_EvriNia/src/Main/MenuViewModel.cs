@@ -2,6 +2,8 @@ using System.Windows;
 using Caliburn.Micro;
 using alroVel.User;
 using EvriNia.Activities;
+using EvriNia.Challenges;
+using EvriNia.Settings;
 using EvriNia.User;
 
 namespace EvriNia.Main
@@ -62,6 +64,7 @@ namespace EvriNia.Main
 
         public void Challenges()
         {
+            _messenger.PublishOnUIThread(new MainNavigateMessage(new ChallengesView()));
         }
 
         public void Activities()
@@ -71,6 +74,7 @@ namespace EvriNia.Main
 
         public void Settings()
         {
+            Navigate(new SettingsViewModel());
         }
 
         /// <summary>
