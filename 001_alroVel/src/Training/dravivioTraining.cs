@@ -74,6 +74,14 @@ namespace alroVel.Training
         public bool CoolDownActive { get; private set; }
 
         /// <summary>
+        /// True from Pause until Resume, while the seconds don't count.
+        /// </summary>
+        public bool IsPaused
+        {
+            get { return paused; }
+        }
+
+        /// <summary>
         /// Set by Cancel: the activities are only kept here.
         /// </summary>
         public bool IsCancelled { get; private set; }

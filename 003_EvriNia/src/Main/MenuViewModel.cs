@@ -2,6 +2,7 @@ using System.Windows;
 using Caliburn.Micro;
 using alroVel.User;
 using EvriNia.Activities;
+using EvriNia.OtherRides;
 using EvriNia.User;
 
 namespace EvriNia.Main
@@ -54,10 +55,12 @@ namespace EvriNia.Main
 
         public void FreeRide()
         {
+            _messenger.PublishOnUIThread(new MainNavigateMessage(new FreeRideView()));
         }
 
         public void FtpTest()
         {
+            _messenger.PublishOnUIThread(new MainNavigateMessage(new FtpTestView()));
         }
 
         public void Challenges()

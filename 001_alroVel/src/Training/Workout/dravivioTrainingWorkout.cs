@@ -38,6 +38,14 @@ namespace alroVel.Training.Workout
             get { return Workout.Segments[segmentIndex]; }
         }
 
+        /// <summary>
+        /// Seconds left of the current segment.
+        /// </summary>
+        public double SegmentTimeLeft
+        {
+            get { return CurrentSegment.Duration - (ElapsedTime - segmentStart); }
+        }
+
         protected void InitializeFromWorkout(dravivioWorkout workout)
         {
             Workout = workout;

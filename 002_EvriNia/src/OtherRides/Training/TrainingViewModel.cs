@@ -235,6 +235,8 @@ namespace EvriNia.OtherRides.Training
             var slopeMode = CanSlopeMode && FreeRideSettings.Default.SlopeMode;
             _loadControl.LoadType = slopeMode ? alroVel.Workout.dravivioWorkoutType.WATTS_RESISTANCE : alroVel.Workout.dravivioWorkoutType.NORMAL;
             _localTraining.FreerideTraining.SlopeMode = slopeMode;
+            // The load shown is the one of the mode (W or % of slope), from the start on.
+            _loadControl.TargetLoad = slopeMode ? _localTraining.ResistanceSlope : _localTraining.ResistancePower;
             if (slopeMode){
                 IoC.Get<TrackerService>().TrackEventFeatureHit(GetType(), "SlopeMode");
             }

@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace EvriNia.Training
+{
+    /// <summary>
+    /// The base of the ride views; the view model is its DataContext.
+    /// </summary>
+    public class TrainingBase : UserControl
+    {
+    }
+}
