@@ -4,6 +4,7 @@ using alroVel.User;
 using EvriNia.Activities;
 using EvriNia.Challenges;
 using EvriNia.Settings;
+using EvriNia.OtherRides;
 using EvriNia.User;
 
 namespace EvriNia.Main
@@ -56,10 +57,12 @@ namespace EvriNia.Main
 
         public void FreeRide()
         {
+            _messenger.PublishOnUIThread(new MainNavigateMessage(new FreeRideView()));
         }
 
         public void FtpTest()
         {
+            _messenger.PublishOnUIThread(new MainNavigateMessage(new FtpTestView()));
         }
 
         public void Challenges()
