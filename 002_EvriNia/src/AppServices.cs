@@ -30,6 +30,8 @@ namespace EvriNia
             container.Instance(new alroVel.Notification.dravivioNotificationManager(backend));
             container.Singleton<EvriNia.Controls.DialogService>();
             container.Singleton<alroVel.Logging.GA.TrackerService>();
+            container.Singleton<EvriNia.Routes.RouteService>();
+            container.PerRequest<EvriNia.Training.TrainerCheckViewModel>();
             dravivioUsersManager usersManager = new dravivioUsersManager(backend);
             container.Instance(usersManager);
             container.Handler<dravivioActivityManager>(c => usersManager.ActivityManager);  // the signed-in user's

@@ -103,10 +103,12 @@ namespace Backend
         public JsonArray FindRoutes(JsonObject request, string baseUrl)
         {
             string name = (string)request["Name"];
+            string owner = (string)request["Owner"];
             return new JsonArray(routes.Values.Where(route =>
             {
                 JsonObject overview = route["overView"].AsObject();
                 return (string.IsNullOrEmpty(name) || ((string)overview["name"]).Contains(name, StringComparison.OrdinalIgnoreCase))
+                    && (string.IsNullOrEmpty(owner) || (string)overview["owner"] == owner)
                     && ((bool?)request["Video"] != true || overview["videoUrl"] != null) && InRange(Length(route), request, "Length")
                     && InRange((double)overview["maxSlope"], request, "MaximalSlope") && InRange((double)overview["averageSlope"], request, "AverageSlope");
             }).Select(route => (JsonNode)Overview(route, baseUrl)).ToArray());

@@ -10,14 +10,12 @@ namespace Caliburn.Micro
     {
         /// <summary>
         /// The view type of a view model type, in the same assembly: "ViewModel" at the end of the
-        /// name becomes "View"; null where there is none.
+        /// name becomes "View", another name gets "View"; null where there is none.
         /// </summary>
         public static Type LocateTypeForModelType(Type modelType)
         {
             string name = modelType.FullName;
-            if (!name.EndsWith("ViewModel"))
-                return null;
-            return modelType.Assembly.GetType(name.Substring(0, name.Length - "Model".Length));
+            return modelType.Assembly.GetType(name.EndsWith("ViewModel") ? name.Substring(0, name.Length - "Model".Length) : name + "View");
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using alroVel.Api;
 using alroVel.IO;
@@ -29,6 +30,15 @@ namespace alroVel.Route
 			dravivioApiOperationFindRoute op = new dravivioApiOperationFindRoute( backend.LoggedUser, request );
 			await op.Start();
 			return op.Result;
+		}
+
+		/// <summary>
+		/// The overviews of the routes stored here.
+		/// </summary>
+		public dravivioRouteOverview[] GetDownloadedRoutes()
+		{
+			return dravivioApplicationBackend.CreateDataSubdir( "Routes" ).GetFiles( "route_*.json" )
+				.Select( file => dravivioFileLoader<dravivioRoute>.LoadJsonFromFile( file.FullName )?.OverView ).Where( route => route != null ).ToArray();
 		}
 
 		/// <summary>

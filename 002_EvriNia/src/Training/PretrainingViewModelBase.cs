@@ -6,10 +6,15 @@ using EvriNia.Main;
 namespace EvriNia.Training
 {
     /// <summary>
-    /// The screen before a ride: the signed-in rider's checks before the start.
+    /// The screen before a ride: the signed-in rider, and the checks of the route's subscription
+    /// and of the trainer before the start.
     /// </summary>
     public abstract class PretrainingViewModelBase : ViewModelBase
     {
         protected readonly dravivioUser _user = IoC.Get<dravivioApplicationBackend>().LoggedUser;
+
+        public PretrainingChecker PretrainingChecker { get; } = new PretrainingChecker();
+
+        public TrainerCheckViewModel TrainerCheck { get; } = IoC.Get<TrainerCheckViewModel>();
     }
 }

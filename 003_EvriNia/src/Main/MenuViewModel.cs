@@ -1,7 +1,10 @@
 using System.Windows;
 using Caliburn.Micro;
+using System.Threading.Tasks;
+using alroVel.Route;
 using alroVel.User;
 using EvriNia.Activities;
+using EvriNia.Routes;
 using EvriNia.Challenges;
 using EvriNia.Settings;
 using EvriNia.OtherRides;
@@ -16,11 +19,13 @@ namespace EvriNia.Main
     {
         private readonly IEventAggregator _messenger;
         private readonly dravivioUsersManager _usersManager;
+        private readonly dravivioRouteManager _routes;
 
-        public MenuViewModel(IEventAggregator messenger, dravivioUsersManager usersManager)
+        public MenuViewModel(IEventAggregator messenger, dravivioUsersManager usersManager, dravivioRouteManager routes)
         {
             _messenger = messenger;
             _usersManager = usersManager;
+            _routes = routes;
         }
 
         public void Dashboard()
@@ -33,14 +38,17 @@ namespace EvriNia.Main
 
         public void AllRoutes()
         {
+            Navigate(new RoutesViewModel(() => _routes.FindRoutes(new dravivioRouteManagerFindRequest())));
         }
 
         public void RoutesDownloaded()
         {
+            Navigate(new RoutesViewModel(() => Task.FromResult(_routes.GetDownloadedRoutes())));
         }
 
         public void RoutesCreated()
         {
+            Navigate(new RoutesViewModel(() => _routes.FindRoutes(new dravivioRouteManagerFindRequest() { Owner = _usersManager.LoggedUser.UserName })));
         }
 
         public void AllWorkouts()

@@ -105,9 +105,9 @@ namespace EvriNia.Routes.PreTraining.VirtualPartners
 
         public void StartSearch()
         {
-            // A search is skipped while a load is running. LoadingFinished checks for a filter
-            // change and starts the search again.
-            if (RouteRecords.IsLoading)
+            // A search is skipped before the route's answer has made the records, and while a
+            // load is running: LoadingFinished checks for a filter change and starts it again.
+            if (RouteRecords == null || RouteRecords.IsLoading)
             {
                 return;
             }

@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using alroVel.Training.Profile;
+using EvriNia.Controls;
+using EvriNia.Routes.GoogleMapsComponent;
+using System.Windows.Controls;
+
+namespace EvriNia.Routes.Training
+{
+    /// <summary>
+    /// The ride of a local rider along a route, with the map of the route.
+    /// </summary>
+    public partial class ProfileTrainingView : UserControl
+    {
+        /// <param name="pauseEnabled">The rider may pause the ride.</param>
+        /// <param name="showRemaining">The distance left shows.</param>
+        /// <param name="multiScreen">The ride has windows on several displays.</param>
+        /// <param name="screenMembers">The other riders on this window's display.</param>
+        public ProfileTrainingView(dravivioTrainingProfileLocalUser member, VideoTypeSelection video, bool pauseEnabled, bool showRemaining, bool multiScreen,
+            List<dravivioTrainingProfileLocalUser> screenMembers = null)
+        {
+            InitializeComponent();
+            GoogleMaps map = new GoogleMaps(member.ProfileTraining.Route);
+            MapHost.Content = map;
+            ProfileTrainingViewModel viewModel = new ProfileTrainingViewModel(member, map, video.IsSelected(), showRemaining, multiScreen || screenMembers?.Count > 0)
+            {
+                PauseEnabled = pauseEnabled,
+                VideoTypeSelection = video,
+                VideoPlayer = videoPlayer
+            };
+            this.BindModel(viewModel);
+        }
+    }
+}
