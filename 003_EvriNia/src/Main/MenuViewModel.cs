@@ -1,11 +1,15 @@
 using System.Windows;
 using Caliburn.Micro;
+using Microsoft.Win32;
+using alroVel;
 using alroVel.User;
+using alroVel.Workout;
 using EvriNia.Activities;
 using EvriNia.Challenges;
 using EvriNia.Settings;
 using EvriNia.OtherRides;
 using EvriNia.User;
+using EvriNia.Workouts;
 
 namespace EvriNia.Main
 {
@@ -45,14 +49,33 @@ namespace EvriNia.Main
 
         public void AllWorkouts()
         {
+            Navigate(new WorkoutsViewModel());
         }
 
+        /// <summary>
+        /// The pre-training of a .zwo file's workout; a file that can't be read shows why.
+        /// </summary>
         public void ImportWorkout()
         {
+            OpenFileDialog dialog = new OpenFileDialog() { Filter = "Workout files (*.zwo)|*.zwo" };
+            if (dialog.ShowDialog() != true)
+                return;
+            dravivioWorkout workout;
+            try
+            {
+                workout = dravivioWorkoutZwoReader.Read(dialog.FileName);
+            }
+            catch (alroVelException e)
+            {
+                _messenger.PublishOnUIThread(NotificationMessage.Error(e.Message));
+                return;
+            }
+            Navigate(new PretrainingWorkoutViewModel(workout, false));
         }
 
         public void TrainingPeaksWOD()
         {
+            Navigate(new TrainingPeaksViewModel());
         }
 
         public void FreeRide()
