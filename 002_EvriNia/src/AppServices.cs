@@ -32,6 +32,7 @@ namespace EvriNia
             container.Singleton<alroVel.Logging.GA.TrackerService>();
             container.Singleton<EvriNia.Routes.RouteService>();
             container.PerRequest<EvriNia.Training.TrainerCheckViewModel>();
+            container.PerRequest<EvriNia.OnlineRaces.OnlineRacesRightBarViewModel>();
             dravivioUsersManager usersManager = new dravivioUsersManager(backend);
             container.Instance(usersManager);
             container.Handler<dravivioActivityManager>(c => usersManager.ActivityManager);  // the signed-in user's

@@ -52,7 +52,7 @@ namespace EvriNia.OnlineRaces
             _timer.Tick += timer_Tick;
             _timer.Start();
             // Fills the text at once instead of waiting half a second for the first tick.
-            Refresh();
+            RefreshText();
         }
 
         public void Stop()

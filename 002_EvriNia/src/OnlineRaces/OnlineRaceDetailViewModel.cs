@@ -7,7 +7,6 @@ using EvriNia.Helper;
 using EvriNia.Main;
 using EvriNia.Main.BackendErrors;
 using EvriNia.Routes;
-using EvriNia.Routes.Search;
 using EvriNia.Routes.Training;
 using EvriNia.Training;
 using EvriNia.User;

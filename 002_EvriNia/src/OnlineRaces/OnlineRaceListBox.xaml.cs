@@ -14,6 +14,10 @@ namespace EvriNia.OnlineRaces
     public partial class OnlineRaceListBox : UserControl
     {
         private readonly alroVel.User.dravivioUser _user;
+        /// <summary>
+        /// The last MouseDown was a double-click's second; its MouseUp opens no popup.
+        /// </summary>
+        private bool _doubleClicked;
         public alroVel.User.dravivioUser.dravivioUserUnitSystem UnitSystem
         {
             get { return (_user != null ? _user.UnitSystem : alroVel.User.dravivioUser.dravivioUserUnitSystem.Metric); }
@@ -36,8 +40,11 @@ namespace EvriNia.OnlineRaces
         {
             // Set by the double-click handler, so the second click of a double-click does not
             // reopen the popup.
-            if (e.Handled)
+            if (_doubleClicked)
+            {
+                _doubleClicked = false;
                 return;
+            }
 
             var item = (FrameworkElement)sender;
 
@@ -73,7 +80,7 @@ namespace EvriNia.OnlineRaces
 
             CloseDetail();
 
-            e.Handled = true;
+            _doubleClicked = true;
 
             // Assumes the parent element is a FrameworkElement; a parent without this view model
             // does nothing.

@@ -24,12 +24,14 @@ namespace EvriNia.OnlineRaces
         }
 
         /// <summary>
-        /// Binds a view model for the given race; the parameterless constructor binds none.
+        /// Binds a view model for the given race, and the right bar's, whose Start it handles; the
+        /// parameterless constructor binds none.
         /// </summary>
         public PretrainingView(dravivioOnlineRace race)
             : this()
         {
             this.BindModel(new PretrainingViewModel(race));
+            _rightBar.BindModel(new PretrainingRightBarViewModel());
         }
 
         public System.Windows.FrameworkElement RightBar

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using alroVel.Training.NetRace;
 using alroVel.Training.Profile;
 using EvriNia.Controls;
+using EvriNia.OnlineRaces;
 using EvriNia.Routes.GoogleMapsComponent;
 using System.Windows.Controls;
 
@@ -21,12 +23,11 @@ namespace EvriNia.Routes.Training
             InitializeComponent();
             GoogleMaps map = new GoogleMaps(member.ProfileTraining.Route);
             MapHost.Content = map;
-            ProfileTrainingViewModel viewModel = new ProfileTrainingViewModel(member, map, video.IsSelected(), showRemaining, multiScreen || screenMembers?.Count > 0)
-            {
-                PauseEnabled = pauseEnabled,
-                VideoTypeSelection = video,
-                VideoPlayer = videoPlayer
-            };
+            ProfileTrainingViewModel viewModel = member.ProfileTraining is dravivioTrainingNetRace ? new OnlineRaceTrainingViewModel(member, map, video.IsSelected())
+                : new ProfileTrainingViewModel(member, map, video.IsSelected(), showRemaining, multiScreen || screenMembers?.Count > 0);
+            viewModel.PauseEnabled = pauseEnabled;
+            viewModel.VideoTypeSelection = video;
+            viewModel.VideoPlayer = videoPlayer;
             this.BindModel(viewModel);
         }
     }

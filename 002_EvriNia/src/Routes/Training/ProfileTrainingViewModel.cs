@@ -205,7 +205,8 @@ namespace EvriNia.Routes.Training
         protected override void ShowActivityDetail(dravivioActivity activity)
         {
             _ended = true;
-            if (ResultsDetail == null)
+            // A race's results have no Continue: its window closes as the race ends.
+            if (ResultsDetail == null || ((RouteResultsViewModel)ResultsDetail).Race)
                 Handle(new CoolDownFinishedMessage());
         }
 
