@@ -107,10 +107,23 @@ namespace alroVel.Device
         /// </summary>
         protected virtual void RecordValue(dravivioAttribute attribute, double value, int priority)
         {
+            RaiseNewValue(StoreValue(attribute, value));
+        }
+
+        /// <summary>
+        /// Stores a measured value as the current one; RaiseNewValue tells of it.
+        /// </summary>
+        protected dravivioDeviceAttributeValue StoreValue(dravivioAttribute attribute, double value)
+        {
             dravivioDeviceAttributeValue attributeValue = new dravivioDeviceAttributeValue(attribute, value);
             lock (values)
                 values[attribute] = attributeValue;
-            CallEvent(_NewValue, attributeValue);
+            return attributeValue;
+        }
+
+        protected void RaiseNewValue(dravivioDeviceAttributeValue value)
+        {
+            CallEvent(_NewValue, value);
         }
 
         protected void SetConnectionStatus(dravivioDeviceConnectionStatus status)

@@ -21,7 +21,7 @@ namespace alroVel.Device.Mock
         private bool slopeMode;
         private readonly OneTickTimer timer;
         /// <summary>
-        /// The timer's second and a command each record power and speed together.
+        /// The timer's second and a command each store power and speed together.
         /// </summary>
         private readonly object simulation = new object();
 
@@ -52,16 +52,23 @@ namespace alroVel.Device.Mock
             return true;
         }
 
+        /// <summary>
+        /// The values are told of after the lock: a handler that waits for the ride, while the
+        /// ride's second sends a command, would otherwise wait for ever. A value told of late is no
+        /// longer the current one, which the readers take.
+        /// </summary>
         private void Simulate()
         {
+            dravivioDeviceAttributeValue[] simulated;
             lock (simulation)
             {
                 int riderPower = ((dravivioDeviceMockInfo)DeviceInfo).Power;
                 double power = slopeMode ? (riderPower >= 0 ? riderPower : DEFAULT_RIDER_POWER) : targetPower;
-                RecordValue(dravivioAttribute.Power, power, 0);
-                RecordValue(dravivioAttribute.Speed, Speed(power, slopeMode ? slope : 0), 0);
-                RecordValue(dravivioAttribute.Cadence, power > 0 ? CADENCE : 0, 0);
+                simulated = new[] { StoreValue(dravivioAttribute.Power, power), StoreValue(dravivioAttribute.Speed, Speed(power, slopeMode ? slope : 0)),
+                    StoreValue(dravivioAttribute.Cadence, power > 0 ? CADENCE : 0) };
             }
+            foreach (dravivioDeviceAttributeValue value in simulated)
+                RaiseNewValue(value);
         }
 
         /// <summary>
