@@ -131,9 +131,9 @@ namespace EvriNia.AR
       // Must run before the saveBike check, because the setter is what raises the flag.
       MockPower = data.simulatorPower;
 
-      // saveBike is never reset, so once set, every later call saves the bike again.
       if (saveBike)
       {
+        saveBike = false;
         mainUser.Bike.Save();
       }
     }

@@ -3,6 +3,7 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using System.IO;
 using alroVel;
@@ -27,6 +28,10 @@ namespace EvriNia.AR
     private char[] buffer;
     private NetworkStream networkStream;
     private StreamReader networkStreamReader;
+    /// <summary>
+    /// One write at a time, so the bytes of messages sent at once don't interleave.
+    /// </summary>
+    private readonly SemaphoreSlim writeLock = new SemaphoreSlim(1, 1);
 
 
     public int Port { get; private set; } = DefaultPort;
@@ -174,6 +179,7 @@ namespace EvriNia.AR
         return;
       }
 
+      await writeLock.WaitAsync();
       try
       {
         await networkStream.WriteAsync(buffer, 0, buffer.Length);
@@ -199,6 +205,10 @@ namespace EvriNia.AR
       catch (Exception x)
       {
         log.Error("Write failed.", x);
+      }
+      finally
+      {
+        writeLock.Release();
       }
     }
 

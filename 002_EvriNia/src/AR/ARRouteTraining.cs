@@ -80,18 +80,35 @@ namespace EvriNia.AR
             server = new ARIpcServer();
 
             unityProcess = new ARProcess();
-            unityProcess.Exited += UnityProcess_Exited;
             
             // Created disarmed (due time -1); StartAR arms it only after the process has started.
             healthCheckTimer = new System.Threading.Timer(HealthCheckTick, null, -1, -1);
         }
 
         /// <summary>
-        /// Order matters: the server must listen before the process starts, because its port is
-        /// passed on the command line. If the process fails to start, the server is disposed and
-        /// the exception is rethrown.
+        /// Starts the viewer on the screen and hides the main window until the viewer exits.
         /// </summary>
         public void StartAR(ScreenInfo screen)
+        {
+            // The viewer's exit brings the main window back, so its handler comes with the window.
+            unityProcess.Exited += UnityProcess_Exited;
+            StartViewer(screen.UnityNumber);
+
+            EvriNia.Helper.DisplayHelper.ScreenSaverEnable(false);
+
+            Application.Current.MainWindow.Hide();
+
+            // One-shot check (period -1); HealthCheckTick runs once after HealthCheckTime.
+            healthCheckTimer.Change(HealthCheckTime, -1);
+        }
+
+        /// <summary>
+        /// The part of StartAR without the window. Order matters: the server must listen before
+        /// the process starts, because its port is passed on the command line. If the process
+        /// fails to start, the server is disposed and the exception is rethrown.
+        /// </summary>
+        [VisibleForTestOnly]
+        internal void StartViewer(int adapter)
         {
             activityManager.ImportAllTrainings();
 
@@ -114,7 +131,7 @@ namespace EvriNia.AR
             // client to connect.
             Task.Run(ServerReadAsync);
 
-            unityProcess.ArgAdapter = screen.UnityNumber;
+            unityProcess.ArgAdapter = adapter;
             unityProcess.ArgFullScreen = RideSettings.Default.Fullscreen;
             unityProcess.ArgPort = server.Port;
             unityProcess.ArgLogFilePath = SydenorIni.ARLogFile;
@@ -124,19 +141,11 @@ namespace EvriNia.AR
             {
                 unityProcess.Start();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 server.Dispose();
-                // Rethrowing with "throw ex" resets the stack trace to this line.
-                throw ex;
+                throw;
             }
-
-            EvriNia.Helper.DisplayHelper.ScreenSaverEnable(false);
-
-            Application.Current.MainWindow.Hide();
-
-            // One-shot check (period -1); HealthCheckTick runs once after HealthCheckTime.
-            healthCheckTimer.Change(HealthCheckTime, -1);
         }
 
         public void Stop()
@@ -280,7 +289,7 @@ namespace EvriNia.AR
             // Send environment settings
 
             var environmentData = environmentDataConverter.GetData();
-            BeginSendData(UnityMessage.SetEnvironmentCommand, environmentData);
+            await SendDataAsync(UnityMessage.SetEnvironmentCommand, environmentData);
 
             // Send route and splits
 
@@ -459,9 +468,7 @@ namespace EvriNia.AR
                 return;
             }
 
-            // ToFileTimeUtc counts 100 ns ticks since 1601-01-01, so this gives seconds since
-            // 1601, not since the Unix epoch.
-            double time = new TimeSpan(DateTime.UtcNow.ToFileTimeUtc()).TotalSeconds;
+            double time = (DateTime.UtcNow - DateTime.UnixEpoch).TotalSeconds;
 
             UpdateRiderData riderData = new UpdateRiderData
             {

@@ -103,9 +103,9 @@ namespace EvriNia.AR
         zones.colors[i] = new Zones.Color();
         // Scaled to 0..1 floats, for example a channel value of 255 gives 1.0 and 128 gives about
         // 0.502; alpha is always opaque.
-        zones.colors[i].r = userZones.Zones[i].Color.R / 255.0f;
-        zones.colors[i].g = userZones.Zones[i].Color.G / 255.0f;
-        zones.colors[i].b = userZones.Zones[i].Color.B / 255.0f;
+        zones.colors[i].r = userZones.Zones[i].R / 255.0f;
+        zones.colors[i].g = userZones.Zones[i].G / 255.0f;
+        zones.colors[i].b = userZones.Zones[i].B / 255.0f;
         zones.colors[i].a = 1.0f;
 
         // limits[i] pairs with colors[i].

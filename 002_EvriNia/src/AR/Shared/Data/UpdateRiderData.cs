@@ -3,8 +3,7 @@ using System;
 namespace EvriNia.AR.Shared.Data
 {
     /// <summary>
-    /// type is the device attribute cast to int; timestamp is in seconds since 1601 (see
-    /// ValueChanged).
+    /// type is the device attribute cast to int; timestamp is in seconds since 1970.
     /// </summary>
     [Serializable]
     public class Sample
