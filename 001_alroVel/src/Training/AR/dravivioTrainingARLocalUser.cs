@@ -14,7 +14,8 @@ namespace alroVel.Training.AR
 {
     /// <summary>
     /// The local rider of a ride in the AR viewer. The viewer rides the route: it asks for the
-    /// slope, power and gear, which the program sets on the trainer, gets the rider's values from
+    /// slope and power, which the program sets on the trainer, and the gear, which it keeps on the
+    /// rider's bike; it gets the rider's values from
     /// ValueChanged, and records the warm-up, the main part and the cool-down into the files named
     /// here. At the end the program reads the files and keeps the rides, unless they were ridden on
     /// the simulated trainer.
