@@ -48,14 +48,16 @@ namespace EvriNia
         }
 
         /// <summary>
-        /// Signs in again with the saved session; without one, or when it is refused, shows the
-        /// sign-in.
+        /// Signs in again with the saved session and shows the dashboard; without one, or when it
+        /// is refused, shows the sign-in.
         /// </summary>
         private async void SignIn(dravivioUsersManager usersManager)
         {
             string session = EvriNia.Properties.Settings.Default.Session;
             if (string.IsNullOrEmpty(session) || !await usersManager.Resume(session))
                 container.GetInstance<IEventAggregator>().PublishOnUIThread(new MainNavigateMessage(new SignInView()));
+            else
+                container.GetInstance<MenuViewModel>().Dashboard();
         }
 
         private static void ConfigureLog(string logFile)

@@ -5,8 +5,8 @@ using EvriNia.Main;
 namespace EvriNia.User
 {
     /// <summary>
-    /// Signs in with a user name and a password. The user name and the session are kept in the
-    /// settings, and the next start signs in with them.
+    /// Signs in with a user name and a password, then shows the dashboard. The user name and the
+    /// session are kept in the settings, and the next start signs in with them.
     /// </summary>
     public class SignInViewModel : PropertyChangedBase
     {
@@ -36,7 +36,7 @@ namespace EvriNia.User
             EvriNia.Properties.Settings.Default.UserName = UserName;
             EvriNia.Properties.Settings.Default.Session = _usersManager.LoggedUser.Session;
             EvriNia.Properties.Settings.Default.Save();
-            _messenger.PublishOnUIThread(new MainNavigateMessage(null));
+            IoC.Get<MenuViewModel>().Dashboard();
         }
     }
 }

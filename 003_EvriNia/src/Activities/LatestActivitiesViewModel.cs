@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using Caliburn.Micro;
 using alroVel;
 using alroVel.Activity;
@@ -28,7 +27,10 @@ namespace EvriNia.Activities
         /// Starts as an empty array so bindings never see null before the first load.
         /// </summary>
         private dravivioActivityInfo[] _activities = new dravivioActivityInfo[0];
-        private object _startLock = new object();
+        /// <summary>
+        /// Set while a start loads its activity: Monitor would let the UI thread in again.
+        /// </summary>
+        private bool _starting;
 
         public LatestActivitiesViewModel()
         {
@@ -47,6 +49,7 @@ namespace EvriNia.Activities
 
         protected override void DoLoad()
         {
+            base.DoLoad();
             // Subscribed here and removed in DoUnload, so the manager's events stop refreshing the
             // list once the view is unloaded.
             _activityManager.ActivityAdded += activityManager_ActivityAddedOrRemoved;
@@ -56,6 +59,7 @@ namespace EvriNia.Activities
 
         protected override void DoUnload()
         {
+            base.DoUnload();
             _activityManager.ActivityAdded -= activityManager_ActivityAddedOrRemoved;
             _activityManager.ActivityRemoved -= activityManager_ActivityAddedOrRemoved;
         }
@@ -79,7 +83,8 @@ namespace EvriNia.Activities
 
         public async void Start(dravivioActivityInfo info)
         {
-            if (!Monitor.TryEnter(_startLock)) return;
+            if (_starting) return;
+            _starting = true;
 
             dravivioActivity a;
 
@@ -91,7 +96,7 @@ namespace EvriNia.Activities
             {
                 // Released before the result is checked, so a null or throwing load leaves later
                 // calls free to try again.
-                Monitor.Exit(_startLock);
+                _starting = false;
             }
 
             if (a == null)

@@ -32,12 +32,17 @@ namespace EvriNia.Main
             _routes = routes;
         }
 
+        /// <summary>
+        /// The latest activities; also shown after the sign-in.
+        /// </summary>
         public void Dashboard()
         {
+            Navigate(new LatestActivitiesViewModel());
         }
 
         public void Career()
         {
+            _messenger.PublishOnUIThread(new MainNavigateMessage(new MyCareerView()));
         }
 
         public void AllRoutes()

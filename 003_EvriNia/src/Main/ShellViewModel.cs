@@ -1,5 +1,7 @@
 using System.Windows;
 using Caliburn.Micro;
+using alroVel.User;
+using EvriNia.RightBar;
 
 namespace EvriNia.Main
 {
@@ -12,10 +14,12 @@ namespace EvriNia.Main
         private FrameworkElement _activeContent;
         private bool _isBusy;
         private NotificationMessage _notification;
+        private readonly dravivioUsersManager _usersManager;
 
-        public ShellViewModel(IEventAggregator messenger, MenuViewModel menu)
+        public ShellViewModel(IEventAggregator messenger, MenuViewModel menu, dravivioUsersManager usersManager)
         {
             Menu = menu;
+            _usersManager = usersManager;
             messenger.SubscribeOnUIThread(this);
         }
 
@@ -33,11 +37,18 @@ namespace EvriNia.Main
         }
 
         /// <summary>
-        /// The content's own right bar, where it has one.
+        /// The content's own right bar, where it has one; else the signed-in user's notifications,
+        /// loaded anew with each content.
         /// </summary>
         public FrameworkElement RightBar
         {
-            get { return (_activeContent as IHasRightBar)?.RightBar; }
+            get
+            {
+                FrameworkElement own = (_activeContent as IHasRightBar)?.RightBar;
+                if (own != null || _usersManager.LoggedUser == null)
+                    return own;
+                return new NotificationsView();
+            }
         }
 
         public bool IsBusy

@@ -1,6 +1,5 @@
 using System.Windows.Media;
 using System.Text.RegularExpressions;
-using AutoMapper;
 using alroVel;
 using alroVel.User;
 using EvriNia.Challenges;

@@ -1,14 +1,19 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Caliburn.Micro;
 using alroVel.Activity;
 using alroVel.Device.Trainer;
+using alroVel.Notification;
 using alroVel.User;
+using EvriNia.Activities;
 using EvriNia.Challenges;
 using EvriNia.Main;
+using EvriNia.RightBar;
 using EvriNia.Settings;
+using EvriNia.User;
 using EvriNia.Tests.Activities;
 using Xunit;
 using static EvriNia.Tests.Screens.Screens;
@@ -16,7 +21,9 @@ using static EvriNia.Tests.Screens.Screens;
 namespace EvriNia.Tests.Screens
 {
     /// <summary>
-    /// Menu › Challenges and Menu › Settings, through their view models.
+    /// Menu › Dashboard, the notifications, Menu › Career, Menu › Challenges and Menu › Settings,
+    /// through their view models. Opening a screen makes a WPF view, which the tests can't load:
+    /// they follow the ways that end without one.
     /// </summary>
     [Collection("Backend")]
     public class HomeScreenTests : IHandle<NotificationMessage>
@@ -25,7 +32,74 @@ namespace EvriNia.Tests.Screens
 
         void IHandle<NotificationMessage>.Handle(NotificationMessage message)
         {
-            error = message.Text;
+            error += message.Text;
+        }
+
+        [Fact]
+        public async Task Dashboard_ShowsTheNewestTwenty_AndStartsOneAtATime()
+        {
+            dravivioUsersManager users = await Start("dasher");
+            DateTime start = DateTime.Now.AddDays(-1);
+            for (int i = 0; i < 21; i++)
+            {
+                dravivioActivity ride = users.ActivityManager.CreateNewActivity();
+                ride.StartTime = start.AddHours(i * 8 % 21);
+                ride.Save();
+            }
+            LatestActivitiesViewModel latest = Load(new LatestActivitiesViewModel());
+            Assert.Equal(Enumerable.Range(1, 20).Select(h => start.AddHours(21 - h)), latest.Activities.Select(a => a.StartTime));
+            users.ActivityManager.CreateNewActivity().Save();
+            Assert.Equal((20, users.ActivityManager.ActivityInfos.Max(a => a.StartTime)), (latest.Activities.Length, latest.Activities[0].StartTime));
+
+            // A second click while the first loads starts nothing; after a failed load one may try again.
+            IoC.Get<IEventAggregator>().SubscribeOnPublishedThread(this);
+            dravivioActivityInfo gone = new dravivioActivityInfo() { Id = 9999, ActivityName = "gone" };
+            latest.Start(gone);
+            latest.Start(gone);
+            Assert.True(SpinWait.SpinUntil(() => error != null, 5000));
+            latest.Start(gone);
+            string text = "The activity gone could not be downloaded. Check your internet connection and try again.";
+            Assert.True(SpinWait.SpinUntil(() => error.Length >= 2 * text.Length, 5000));
+            Thread.Sleep(200);
+            Assert.Equal(text + text, error);
+        }
+
+        [Fact]
+        public async Task Notifications_ReadKeepsTheMark_AndGoesWhereTheTypeSays()
+        {
+            dravivioUsersManager users = await Start("noticer");
+            NotificationsViewModel bar = Load(new NotificationsViewModel());
+            Assert.True(SpinWait.SpinUntil(() => bar.Notifications != null, 5000));
+            NotificationViewModel welcome = bar.Notifications.Single();
+            Assert.Equal((dravivioNotificationType.RouteReady, false), (welcome.Notification.Type, welcome.IsReadAny));
+
+            // Ids that are no numbers: the starters say so instead of opening the pre-training. The
+            // item's handler of the notification's changes names the WPF-typed icon: taken off.
+            IoC.Get<IEventAggregator>().SubscribeOnPublishedThread(this);
+            welcome.Notification.Value = "one";
+            typeof(dravivioNotification).GetField("PropertyChanged", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(welcome.Notification, null);
+            welcome.Read();
+            Assert.True(welcome.IsReadAny);
+            Assert.True((await IoC.Get<dravivioNotificationManager>().LoadNotifications()).Single().IsReadLocal);
+            foreach (dravivioNotificationType type in new[] { dravivioNotificationType.WorkoutReady, dravivioNotificationType.ChallengeWon })
+                new NotificationViewModel(new dravivioNotification() { Type = type, Value = "x", IsReadLocal = true }, users.LoggedUser, IoC.Get<IEventAggregator>()).Read();
+            Assert.Equal("Route id=oneWorkout id=xChallenge id=x", error);
+        }
+
+        [Fact]
+        public async Task Career_ShowsTheTasks_InTheUsersUnits()
+        {
+            dravivioUsersManager users = await Start("climber");
+            users.LoggedUser.UnitSystem = dravivioUser.dravivioUserUnitSystem.Imperial;
+            MyCareerViewModel career = Load(new MyCareerViewModel());
+            Assert.True(SpinWait.SpinUntil(() => career.Tasks != null, 5000));
+            Assert.Equal(new[] { "FTP test", "Route", "Challenge", "Challenge", null }, career.Tasks.Select(t => t.Name));
+            Assert.Equal(("0 / 100", null), (career.Tasks[3].Progress, career.Tasks[2].Progress));
+            Assert.Equal(("Ride Lakeside Road.", "Climb 1641 ft in one ride."), (career.Tasks[1].Description, career.Tasks[4].Description));
+            // The climbing task opens nothing.
+            IoC.Get<IEventAggregator>().SubscribeOnPublishedThread(this);
+            career.Tasks[4].Open();
+            Assert.Null(error);
         }
 
         [Fact]
