@@ -9,6 +9,7 @@ using EvriNia.Routes.Training;
 using EvriNia.Routes.Messages;
 using Caliburn.Micro;
 using alroVel.Training.Member;
+using alroVel.Activity;
 
 namespace EvriNia.OnlineRaces
 {
@@ -100,6 +101,16 @@ namespace EvriNia.OnlineRaces
                 return;
             }
             EndConfirmed = await onlineRaceTraining.ConfirmEnd();
+        }
+
+        /// <summary>
+        /// The window closes, or asks for the confirmation again, once the backend has answered
+        /// the finish.
+        /// </summary>
+        protected override async void ShowActivityDetail(dravivioActivity activity)
+        {
+            await onlineRaceTraining.EndConfirmation;
+            base.ShowActivityDetail(activity);
         }
 
         private void training_TrainingStarted(dravivioTraining training)

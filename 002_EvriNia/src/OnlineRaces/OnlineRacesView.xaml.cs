@@ -19,6 +19,8 @@ namespace EvriNia.OnlineRaces
         public OnlineRacesView(string tab)
         {
             InitializeComponent();
+            // The countdowns count on the server's clock.
+            IoC.Get<ServerTimeService>().Refresh();
             Scheduled.BindModel(new ScheduledViewModel());
             Finished.BindModel(new FinishedViewModel());
             MyRaces.BindModel(new MyRacesViewModel());

@@ -143,16 +143,40 @@ namespace EvriNia.Tests.Races
             Assert.Equal(OnlineRaces.Resources.txtRaceStarted, countDown.Text);
         }
 
+        /// <summary>
+        /// The user's ride of race 2, begun.
+        /// </summary>
+        private static async Task<dravivioTrainingNetRace> Race(dravivioOnlineRaceManager manager, dravivioUser user)
+        {
+            dravivioOnlineRace race = await manager.GetFreshRace(2);
+            dravivioTrainingNetRace training = new dravivioTrainingNetRace(manager, race, await IoC.Get<dravivioRouteManager>().GetOrDownloadRoute(2), TimeSpan.Zero);
+            training.AddMember(new dravivioTrainingProfileNetLocalRacer(training, user, null));
+            training.Begin();
+            return training;
+        }
+
+        [Fact]
+        public async Task RaceEnd_WaitsForTheBackendsAnswer_WhichRefusesTheFinishOfAnUnregisteredRider()
+        {
+            dravivioUser user = (await Start("latecomer")).LoggedUser;
+            dravivioOnlineRaceManager manager = IoC.Get<dravivioOnlineRaceManager>();
+            // The window closes after a confirmation, and asks for it again after a refusal.
+            dravivioTrainingNetRace training = await Race(manager, user);
+            RouteTests.RideToTheEnd(training);
+            Assert.False(await training.EndConfirmation);
+            await manager.RegisterToRace(2);
+            training = await Race(manager, user);
+            RouteTests.RideToTheEnd(training);
+            Assert.True(await training.EndConfirmation);
+        }
+
         [Fact]
         public async Task ConfirmEnd_TriesAgainUntilTheServerHasTheFinish_OrExits_FromItsButtonsOrTheRemote()
         {
             dravivioUser user = (await Start("finisher")).LoggedUser;
             dravivioOnlineRaceManager manager = IoC.Get<dravivioOnlineRaceManager>();
             await manager.RegisterToRace(2);
-            dravivioOnlineRace race = await manager.GetFreshRace(2);
-            dravivioTrainingNetRace training = new dravivioTrainingNetRace(manager, race, await IoC.Get<dravivioRouteManager>().GetOrDownloadRoute(2), TimeSpan.Zero);
-            training.AddMember(new dravivioTrainingProfileNetLocalRacer(training, user, null));
-            training.Begin();
+            dravivioTrainingNetRace training = await Race(manager, user);
             Seen seen = Listen();
             ConfirmEndViewModel confirm = Load(new ConfirmEndViewModel());
             confirm.SetData(training);

@@ -24,7 +24,7 @@ namespace alroVel.Training.NetRace
             LocalStartTime = race.StartTime - serverTimeDiff;
             if (LocalStartTime > DateTime.Now)
                 WarmUpDuration = LocalStartTime - DateTime.Now;
-            TrainingFinished += training => ConfirmEnd();
+            TrainingFinished += training => EndConfirmation = ConfirmEnd();
         }
 
         public new dravivioOnlineRace Race { get; private set; }
@@ -38,6 +38,11 @@ namespace alroVel.Training.NetRace
         /// The backend has taken the racer's finish.
         /// </summary>
         public bool EndConfirmed { get; private set; }
+
+        /// <summary>
+        /// The backend's answer to the result sent at the end of the main part.
+        /// </summary>
+        public Task<bool> EndConfirmation { get; private set; }
 
         public override dravivioTrainingType TrainingType
         {
