@@ -16,14 +16,22 @@ namespace EvriNia.Main
         private NotificationMessage _notification;
         private readonly dravivioUsersManager _usersManager;
 
+        private readonly MenuViewModel _menu;
+
         public ShellViewModel(IEventAggregator messenger, MenuViewModel menu, dravivioUsersManager usersManager)
         {
-            Menu = menu;
+            _menu = menu;
             _usersManager = usersManager;
             messenger.SubscribeOnUIThread(this);
         }
 
-        public MenuViewModel Menu { get; private set; }
+        /// <summary>
+        /// Only while a user is signed in: the sign-in shows without it.
+        /// </summary>
+        public MenuViewModel Menu
+        {
+            get { return _usersManager.LoggedUser == null ? null : _menu; }
+        }
 
         public FrameworkElement ActiveContent
         {
@@ -79,6 +87,8 @@ namespace EvriNia.Main
             if (canGoBack != null && canGoBack.GoBackAction == null && _activeContent != null)
                 canGoBack.GoBackAction = new GoBackAction(_activeContent);
             ActiveContent = message.Content;
+            // The sign-in, the resumed session and the logout each show new content.
+            NotifyOfPropertyChange("Menu");
             if (_notification != null && _notification.Flag)
                 ShowNotification(null);
         }

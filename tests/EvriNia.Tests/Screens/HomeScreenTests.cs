@@ -36,6 +36,19 @@ namespace EvriNia.Tests.Screens
         }
 
         [Fact]
+        public async Task Shell_ShowsTheMenuOnlyWhileAUserIsSignedIn()
+        {
+            dravivioUsersManager users = AppServices.Register(new SimpleContainer(), new alroVel.dravivioApplicationBackend());
+            ShellViewModel shell = IoC.Get<ShellViewModel>();
+            Assert.Null(shell.Menu);
+            Assert.True(await users.SignIn("shell", "secret"));
+            Assert.Same(IoC.Get<MenuViewModel>(), shell.Menu);
+            // What Menu › Logout does before it shows the sign-in.
+            users.SignOut();
+            Assert.Null(shell.Menu);
+        }
+
+        [Fact]
         public async Task Dashboard_ShowsTheNewestTwenty_AndStartsOneAtATime()
         {
             dravivioUsersManager users = await Start("dasher");
