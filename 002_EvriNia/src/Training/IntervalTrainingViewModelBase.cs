@@ -211,9 +211,13 @@ namespace EvriNia.Training
             _training.Finish();
         }
 
+        /// <summary>
+        /// Pressed again, the ride goes on, where the ride allows it (AllowAutoResume).
+        /// </summary>
         public void Pause()
         {
-            _training.Pause();
+            if (!_training.Pause() && AllowAutoResume)
+                _training.Resume();
         }
 
         /// <summary>
@@ -326,7 +330,7 @@ namespace EvriNia.Training
             Execute.BeginOnUIThread(() =>
             {
                 if (!change.IsPedaling && RideSettings.Default.AutoPause)
-                    Pause();
+                    _training.Pause();
                 else if (change.IsPedaling && AllowAutoResume)
                     _training.Resume();
             });

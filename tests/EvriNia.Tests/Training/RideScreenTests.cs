@@ -75,6 +75,9 @@ namespace EvriNia.Tests.Training
             ride.Ride.Begin();
             Ride(ride.Ride, 3610);
             Assert.True(ride.IsTimeLimitOver && ride.IsPaused && !ride.AllowAutoResume);
+            // Its Pause button doesn't take it on.
+            ride.Pause();
+            Assert.True(ride.IsPaused);
             Assert.Equal(TimeSpan.FromSeconds(3601), ride.Time);
             Assert.True(ride.Power > 0 && ride.Distance > 10);
             Assert.Null(ride.Detail);

@@ -101,6 +101,21 @@ namespace EvriNia.Tests.Workouts
         }
 
         [Fact]
+        public async Task Ride_PausedByItsButton_GoesOnWhenItIsPressedAgain()
+        {
+            await Start("pauser");
+            WorkoutRide ride = new WorkoutRide(Loaded(new PretrainingWorkoutViewModel(4), p => p.Workout != null).Workout);
+            ride.Training.Begin();
+            Ride(ride.Training, 10);
+            ride.Pause();
+            Ride(ride.Training, 5);
+            Assert.Equal((true, TimeSpan.FromSeconds(10)), (ride.IsPaused, ride.Time));
+            ride.Pause();
+            Ride(ride.Training, 5);
+            Assert.Equal((false, TimeSpan.FromSeconds(15)), (ride.IsPaused, ride.Time));
+        }
+
+        [Fact]
         public async Task TrainingPeaks_ListsTheWorkoutsOfTheDay_OrSaysWhyNone()
         {
             dravivioUsersManager users = await Start("peaker");
