@@ -2,9 +2,10 @@
 // the viewer's place. It connects to -app-port on 127.0.0.1, speaks the program's framing
 // (AR/Shared/UnityMessage.cs, UTF-16LE), takes the handshake, moves each local rider along the
 // route at the speed of its update_rider values, and sends set_power, set_gear and set_slope for
-// it and quit at the route's end; it exits when the connection closes. It draws nothing and
-// records no activity files. The other arguments of ARProcess are taken and ignored, except
-// -arlogfile, where it writes its log (else to the console).
+// it and quit at the route's end; it exits when the connection closes. It draws nothing; before
+// quit it records each rider's main part into the rider's mainTrainingFilePath (it rides no
+// warm-up or cool-down, so their files stay unwritten). The other arguments of ARProcess are taken
+// and ignored, except -arlogfile, where it writes its log (else to the console).
 // Start by hand: dotnet stubs/ARViewer/bin/Debug/net10.0-windows/ARViewer.dll -app-port <port>
 using System;
 using System.Collections.Generic;
@@ -15,6 +16,7 @@ using System.Net.Sockets;
 using System.Text;
 using alroVel;
 using alroVel.IO;
+using alroVel.Training;
 using EvriNia.AR.Shared;
 using EvriNia.AR.Shared.Data;
 
@@ -24,7 +26,8 @@ namespace ARViewer
     {
         /// <summary>
         /// A local rider: where it is on the route, the time stamp of its last speed and the slope
-        /// last sent for it (null: its ride has not started).
+        /// last sent for it (null: its ride has not started), the time stamp of its first values
+        /// and the values it had at each second since (by attribute).
         /// </summary>
         private class Rider
         {
@@ -32,7 +35,14 @@ namespace ARViewer
             public double Distance;
             public double? Time;
             public float? Slope;
+            public double Start;
+            public List<Dictionary<int, double>> Seconds = new List<Dictionary<int, double>>();
         }
+
+        /// <summary>
+        /// What the program reads as no value (dravivioActivityFactory.ArTrainingInvalidValue).
+        /// </summary>
+        private const double InvalidValue = -99999;
 
         private static readonly Dictionary<int, Rider> riders = new Dictionary<int, Rider>();
         private static string logFile;
@@ -139,6 +149,7 @@ namespace ARViewer
 
             if (rider.Slope == null)
             {
+                rider.Start = data.samples[0].timestamp;
                 if (environment != null && environment.simulatorPower >= 0)
                 {
                     Send(UnityMessage.SetPowerCommand, new SetPowerData { ID = rider.Data.ID, power = environment.simulatorPower });
@@ -158,6 +169,12 @@ namespace ARViewer
                 }
 
                 rider.Time = sample.timestamp;
+                Record(rider, (int)dravivioAttribute.Dest, Math.Min(rider.Distance, End()), sample.timestamp);
+            }
+
+            foreach (Sample sample in data.samples)
+            {
+                Record(rider, sample.type, sample.value, sample.timestamp);
             }
 
             float slope = SlopeAt(rider.Distance);
@@ -171,8 +188,66 @@ namespace ARViewer
             {
                 quitSent = true;
                 Log($"Route's end reached at {rider.Distance:0} m.");
+                foreach (Rider each in riders.Values)
+                {
+                    WriteMainPart(each);
+                }
+
                 Send(UnityMessage.QuitCommand, null);
             }
+        }
+
+        /// <summary>
+        /// The value at its second of the ride; a second holds the values of the second before
+        /// until new ones come.
+        /// </summary>
+        private static void Record(Rider rider, int type, double value, double timestamp)
+        {
+            int second = (int)(timestamp - rider.Start);
+            while (rider.Seconds.Count <= second)
+            {
+                rider.Seconds.Add(new Dictionary<int, double>(rider.Seconds.LastOrDefault() ?? new Dictionary<int, double>()));
+            }
+
+            rider.Seconds[second][type] = value;
+        }
+
+        /// <summary>
+        /// The rider's main part in the form dravivioActivityFactory.ParseActivityFromAR reads: the
+        /// rider, the route, its start (local time), seconds and metres, no pauses, and a series of
+        /// one value a second for each attribute, InvalidValue before its first value.
+        /// </summary>
+        private static void WriteMainPart(Rider rider)
+        {
+            if (rider.Data.mainTrainingFilePath == null)
+            {
+                return;
+            }
+
+            int[] types = rider.Seconds.SelectMany(s => s.Keys).Distinct().ToArray();
+            var ride = new
+            {
+                userid = rider.Data.ID,
+                // The sport of the program's own rides (dravivioTrainingLocalUser).
+                sportid = 8,
+                virtualrouteid = route.routeID,
+                title = route.routeName,
+                raceMode = route.race,
+                activitysourcetype = (int)dravivioTrainingType.dravivioTrainingTypeRoute,
+                currentweight = rider.Data.weight,
+                currentftp = rider.Data.ftp,
+                starttime = DateTimeOffset.FromUnixTimeMilliseconds((long)(rider.Start * 1000)).LocalDateTime.ToString("s"),
+                duration = rider.Seconds.Count,
+                distance = Math.Min(rider.Distance, End()),
+                trainingPauses = new object[0],
+                timeseries = types.Select(type => new
+                {
+                    meta = new { atributeid = type, interval = 1 },
+                    data = rider.Seconds.Select(s => s.GetValueOrDefault(type, InvalidValue))
+                })
+            };
+            File.WriteAllText(rider.Data.mainTrainingFilePath, JsonHelper.SaveJsonToString(ride));
+            Log($"Main part of rider {rider.Data.ID}: {rider.Seconds.Count} s.");
         }
 
         /// <summary>

@@ -148,6 +148,15 @@ namespace EvriNia.AR
             }
         }
 
+        /// <summary>
+        /// The main part the viewer recorded for the main rider; null until the ride has stopped.
+        /// </summary>
+        [VisibleForTestOnly]
+        internal dravivioActivity MainActivity
+        {
+            get { return mainUser.MainActivity; }
+        }
+
         public void Stop()
         {
             UsersStop();

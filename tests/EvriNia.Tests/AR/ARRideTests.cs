@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using alroVel;
+using alroVel.Activity;
 using alroVel.Route;
 using alroVel.Route.RoutePoint;
 using alroVel.User;
@@ -25,7 +26,7 @@ namespace EvriNia.Tests.AR
     public class ARRideTests
     {
         [Fact]
-        public async Task ARRide_OnTheSimulator_TheViewersSlopeReachesTheTrainer_UntilTheRoutesEnd()
+        public async Task ARRide_OnTheSimulator_TheViewersSlopeReachesTheTrainer_UntilTheRoutesEnd_AndItsRecordOfTheMainPartIsRead()
         {
             dravivioUser user = (await Start("arrider")).LoggedUser;
             // 8 % up for 10 m, a point every 10 cm: set_route is longer than one of the viewer's reads.
@@ -46,6 +47,13 @@ namespace EvriNia.Tests.AR
                 Assert.True(SpinWait.SpinUntil(() => Log().Contains("Route's end reached"), 30000));
                 // quit: the trainer is back at its default power.
                 Assert.True(SpinWait.SpinUntil(() => TrainingTests.Trainer(user, dravivioAttribute.Power) == 100, 10000));
+                // The main part the viewer recorded before quit: a value a second, the rider's power.
+                Assert.True(SpinWait.SpinUntil(() => ride.MainActivity != null, 10000));
+                dravivioActivity main = ride.MainActivity;
+                Assert.Equal((5, "Ramp", 10f), (main.VirtualRouteId, main.ActivityName, main.Distance));
+                Assert.InRange(main.Duration.TotalSeconds, 10 / uphill - 1, 10 / uphill + 2);
+                Assert.Equal(main.Duration.TotalSeconds, main.GetTimeseries(dravivioAttribute.Power).Values.Count);
+                Assert.Equal(150, main.GetAverageValue(dravivioAttribute.Power));
             }
             finally
             {
