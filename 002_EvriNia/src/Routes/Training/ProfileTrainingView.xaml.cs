@@ -24,7 +24,7 @@ namespace EvriNia.Routes.Training
             GoogleMaps map = new GoogleMaps(member.ProfileTraining.Route);
             MapHost.Content = map;
             ProfileTrainingViewModel viewModel = member.ProfileTraining is dravivioTrainingNetRace ? new OnlineRaceTrainingViewModel(member, map, video.IsSelected())
-                : new ProfileTrainingViewModel(member, map, video.IsSelected(), showRemaining, multiScreen || screenMembers?.Count > 0);
+                : new ProfileTrainingViewModel(member, map, video.IsSelected(), showRemaining, multiScreen || screenMembers?.Count > 0, screenMembers);
             viewModel.PauseEnabled = pauseEnabled;
             viewModel.VideoTypeSelection = video;
             viewModel.VideoPlayer = videoPlayer;

@@ -24,7 +24,7 @@ namespace EvriNia.Routes.Training
     /// the results show; at the ride's end (Continue on the results, or Exit) the window closes and
     /// the main window shows the rider's activity.
     /// </summary>
-    public class ProfileTrainingViewModel : IntervalTrainingViewModelBase<dravivioTrainingProfileLocalUser>, IHandle<CoolDownFinishedMessage>, IHandle<TrainingMessage>
+    public class ProfileTrainingViewModel : RouteRiderViewModel, IHandle<CoolDownFinishedMessage>, IHandle<TrainingMessage>
     {
         protected readonly dravivioTraining training;
         private readonly bool _videoEnabled;
@@ -35,11 +35,14 @@ namespace EvriNia.Routes.Training
         private bool _ended;
         private object _resultsDetail;
         private object _riders;
+        private TrainingSimpleVideoElement _videoPlayer;
 
         /// <param name="showRemaining">The distance left shows.</param>
         /// <param name="multiScreen">The ride has windows on several displays; the riders show.</param>
-        public ProfileTrainingViewModel(dravivioTrainingProfileLocalUser member, GoogleMaps map, bool videoEnabled, bool showRemaining, bool multiScreen)
-            : base(member, false)
+        /// <param name="screenMembers">The other riders on this window's display.</param>
+        public ProfileTrainingViewModel(dravivioTrainingProfileLocalUser member, GoogleMaps map, bool videoEnabled, bool showRemaining, bool multiScreen,
+            List<dravivioTrainingProfileLocalUser> screenMembers = null)
+            : base(member, screenMembers)
         {
             training = _training;
             Map = map;
@@ -81,7 +84,17 @@ namespace EvriNia.Routes.Training
             }
         }
 
-        public TrainingSimpleVideoElement VideoPlayer { get; set; }
+        public TrainingSimpleVideoElement VideoPlayer
+        {
+            get { return _videoPlayer; }
+            set
+            {
+                _videoPlayer = value;
+                // The player arrives from the view after construction, so the saved mute setting
+                // is applied here.
+                VideoHelper.Mute(_videoPlayer, Properties.RideSettings.Default.MuteVideo);
+            }
+        }
 
         /// <summary>
         /// Km.
