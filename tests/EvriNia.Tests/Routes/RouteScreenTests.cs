@@ -75,8 +75,9 @@ namespace EvriNia.Tests.Routes
             Assert.Equal(6, window.LoadControl.TargetLoad, 3);
             Assert.Equal("%", window.LoadControl.Unit);
             RouteRiderViewModel shown = Assert.Single(window.ScreenMembers);
-            Assert.Equal((150.0, member.ElapsedDistance / 1000), (shown.Power, shown.Distance));
-            Assert.Equal(150, TrainingTests.Trainer(partner, dravivioAttribute.Power));
+            // The trainer's values come on its own timer.
+            Assert.True(SpinWait.SpinUntil(() => shown.Power == 150, 5000));
+            Assert.Equal((member.ElapsedDistance / 1000, 150.0), (shown.Distance, TrainingTests.Trainer(partner, dravivioAttribute.Power)));
 
             typeof(ViewModelBase).GetMethod("DoUnload", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window, null);
             Assert.False(training.IsStarted);
