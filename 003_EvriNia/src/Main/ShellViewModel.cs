@@ -15,7 +15,6 @@ namespace EvriNia.Main
         private bool _isBusy;
         private NotificationMessage _notification;
         private readonly dravivioUsersManager _usersManager;
-
         private readonly MenuViewModel _menu;
 
         public ShellViewModel(IEventAggregator messenger, MenuViewModel menu, dravivioUsersManager usersManager)
@@ -40,6 +39,8 @@ namespace EvriNia.Main
             {
                 _activeContent = value;
                 NotifyOfPropertyChange("ActiveContent");
+                // The sign-in, the resumed session and the logout each show new content.
+                NotifyOfPropertyChange("Menu");
                 NotifyOfPropertyChange("RightBar");
             }
         }
@@ -87,8 +88,6 @@ namespace EvriNia.Main
             if (canGoBack != null && canGoBack.GoBackAction == null && _activeContent != null)
                 canGoBack.GoBackAction = new GoBackAction(_activeContent);
             ActiveContent = message.Content;
-            // The sign-in, the resumed session and the logout each show new content.
-            NotifyOfPropertyChange("Menu");
             if (_notification != null && _notification.Flag)
                 ShowNotification(null);
         }
