@@ -47,10 +47,8 @@ namespace alroVel.Activity
             foreach (JObject item in (JArray)json["aggregates"])
             {
                 int id = dravivioJsonConvertor.GetInt(item, "aggregateid", 0);
-                int avg = dravivioJsonConvertor.GetInt(item, "avg", 0);
+                float avg = dravivioJsonConvertor.GetFloat(item, "avg", 0);
 
-                // The average is read as an int, so a fractional average from the server is lost
-                // before it is stored.
                 SetAggregateValue(id, avg, result);
             }
             // Only totals 56 and 57 feed the info; every other total id is ignored here.

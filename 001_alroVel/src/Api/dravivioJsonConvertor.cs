@@ -58,8 +58,8 @@ namespace alroVel.Api
 
 		static public string GetString( JToken json, string key, string defVal = null )
 		{
-			// defVal is not used; a missing key gives whatever ToStringInvariant returns for null.
-			return GetValue( json, key ).ToStringInvariant();
+			// A missing key or null value gives defVal.
+			return GetValue( json, key ).ToStringInvariant() ?? defVal;
 		}
 
 		//---

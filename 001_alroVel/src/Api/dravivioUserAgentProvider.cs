@@ -43,7 +43,8 @@ namespace alroVel.Api
 			{
 				// Any failure including a missing key or access denial gives null instead of an
 				// exception.
-				return Microsoft.Win32.Registry.LocalMachine.OpenSubKey( path )?.GetValue( key )?.ToString();
+				using ( Microsoft.Win32.RegistryKey subKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey( path ) )
+					return subKey?.GetValue( key )?.ToString();
 			}
 			catch
 			{

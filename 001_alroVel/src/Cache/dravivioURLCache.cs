@@ -145,7 +145,7 @@ namespace alroVel.Cache
                 item.Updated += item_Updated;
             }
 
-            // Saved outside the lock; SaveList locks only for its snapshot.
+            // Saved outside this lock; SaveList takes it again to write.
             SaveList();
 
             return item;
@@ -154,13 +154,15 @@ namespace alroVel.Cache
         void SaveList()
         {
             List<dravivioURLCacheItem> items;
+            // One save at a time, so concurrent saves neither clash on the file nor leave an older
+            // list.
             lock (urlList)
             {
                 items = new List<dravivioURLCacheItem>(urlList.Values);
+                // Sorted by ID so the file is written in a stable order.
+                items.Sort((i1, i2) => i1.ID.CompareTo(i2.ID));
+                dravivioFileLoader<List<dravivioURLCacheItem>>.SaveToFile(fileNameList, items);
             }
-            // Sorted by ID so the file is written in a stable order.
-            items.Sort((i1, i2) => i1.ID.CompareTo(i2.ID));
-            dravivioFileLoader<List<dravivioURLCacheItem>>.SaveToFile(fileNameList, items);
         }
 
         Task SaveListAsync()
@@ -170,7 +172,7 @@ namespace alroVel.Cache
 
         public void UpdateImageDataForUrl(Image image, String url)
         {
-            var item = GetItemForUrl(url.ToLower());
+            var item = GetItemForUrl(url);
             System.IO.MemoryStream memStream = new System.IO.MemoryStream();
             // The image is re-encoded as PNG whatever its original format.
             image.Save(memStream, System.Drawing.Imaging.ImageFormat.Png);

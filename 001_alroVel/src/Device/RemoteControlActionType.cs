@@ -9,7 +9,8 @@ namespace alroVel.Device
         Middle,
         Left,
         RightLong,
-        LeftLong
+        LeftLong,
+        MiddleLong
     }
 
     public delegate void RemoteControlAction(dravivioIDeviceRemoteControl remoteControl, RemoteControlActionType action);
@@ -31,7 +32,7 @@ namespace alroVel.Device
 
         public static bool IsDialogDefault(this RemoteControlActionType action)
         {
-            return action == RemoteControlActionType.Middle;
+            return action == RemoteControlActionType.Middle || action == RemoteControlActionType.MiddleLong;
         }
     }
 }

@@ -35,7 +35,7 @@ namespace alroVel.Downloader
             // Only a full download replaces the file; a 304 or an error discards the partial
             // ".part" and keeps the old file.
             if (result.Status == DownloaderResultStatus.Downloaded)
-                MoveTmpFile();
+                result = MoveTmpFile() ?? result;
             else
                 DeleteTmpFile();
 
@@ -103,7 +103,10 @@ namespace alroVel.Downloader
             }
         }
 
-        private void MoveTmpFile()
+        /// <summary>
+        /// Null when the file is in place, else the IOError to return.
+        /// </summary>
+        private DownloaderResult MoveTmpFile()
         {
             try
             {
@@ -111,10 +114,12 @@ namespace alroVel.Downloader
                 // File.Delete does nothing when it is absent.
                 File.Delete(FilePath);
                 File.Move(TmpFilePath, FilePath);
+                return null;
             }
             catch (Exception ex)
             {
                 log.Error($"MoveTmpFile failed for: {TmpFilePath}", ex);
+                return DownloaderResult.CreateError(DownloaderResultStatus.IOError, ex.Message);
             }
         }
 

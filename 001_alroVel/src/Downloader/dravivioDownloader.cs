@@ -158,6 +158,8 @@ namespace alroVel.Downloader
             if (currentSize > MAX_SIZE)
             {
                 log.Error($"Cannot download more than 1TB, url: {fileURL}");
+                _downloadCancelation?.Dispose();
+                _downloadCancelation = null;
                 CallEvent(_DownloadSuccess, this);
                 return;
             }

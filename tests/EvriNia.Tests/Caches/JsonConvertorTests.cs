@@ -29,6 +29,7 @@ namespace EvriNia.Tests.Caches
                 Assert.Equal(utc, dravivioJsonConvertor.GetDateTime(json, "z").ToUniversalTime());
                 Assert.Equal(new DateTime(2024, 5, 1, 10, 0, 0), dravivioJsonConvertor.GetDateTimeLocal(json, "d"));
                 Assert.Equal(7, dravivioJsonConvertor.GetInt(json, "missing", 7));
+                Assert.Equal("none", dravivioJsonConvertor.GetString(json, "missing", "none"));
             }
             finally
             {

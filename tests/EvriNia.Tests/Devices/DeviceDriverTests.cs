@@ -87,10 +87,24 @@ namespace EvriNia.Tests.Devices
             d.Receive(BleApi.GUID_CHAR_POWERBEAM, new byte[10]);
             Assert.Equal(CalibrationStatus.Calibration_Progress, status());
             Assert.Equal(new byte[] { 0, 0x10, 0x04, 0, 0, 0, 0, 0, 0, 0 }, d.LastWrite(BleApi.GUID_CHAR_POWERBEAM));
+            // A mode goes out once a second, five times at most.
+            for (int i = 0; i < 5; i++)
+            {
+                Thread.Sleep(1010);
+                d.Receive(BleApi.GUID_CHAR_POWERBEAM, new byte[10]);
+            }
+            Assert.Equal(5, d.Writes.Count);
 
             d.Receive(BleApi.GUID_CHAR_POWERBEAM, 0x1f, 0x0f, 9, 0x10, 0xfc, 0x0a, 5, 0xb4, 3, 5);
             Assert.Equal(CalibrationStatus.Calibration_Success, status());
             Assert.Equal(2.812f, ((dravivioDeviceCommandResult<float>)d.Run(dravivioDeviceCommandType.GetRollDownCalibrationRollDownTime).Result).Value);
+
+            // A new run asks for mode 0x04 again.
+            Assert.True(d.Run(dravivioDeviceCommandType.StartRollDownCalibration).Result.Success);
+            Thread.Sleep(1010);
+            d.Receive(BleApi.GUID_CHAR_POWERBEAM, new byte[10]);
+            Assert.Equal(6, d.Writes.Count);
+            Assert.Equal(0x04, d.LastWrite(BleApi.GUID_CHAR_POWERBEAM)[2]);
         }
 
         [Fact]
@@ -100,10 +114,10 @@ namespace EvriNia.Tests.Devices
             List<RemoteControlActionType> actions = new List<RemoteControlActionType>();
             ((dravivioIDeviceRemoteControl)d.Driver).onRemoteControlAction += (r, a) => actions.Add(a);
 
-            d.Receive(BleApi.GUID_CHAR_REMOTECONTROL_RX, 0x01 | 0x04 | 0x10 | 0x40);
+            d.Receive(BleApi.GUID_CHAR_REMOTECONTROL_RX, 0x01 | 0x04 | 0x10 | 0x20 | 0x40);
             d.Receive(BleApi.GUID_CHAR_REMOTECONTROL_RX, 0x02);
             Assert.Equal(new[] { RemoteControlActionType.Right, RemoteControlActionType.Left, RemoteControlActionType.RightLong,
-                RemoteControlActionType.LeftLong, RemoteControlActionType.Middle }, actions);
+                RemoteControlActionType.MiddleLong, RemoteControlActionType.LeftLong, RemoteControlActionType.Middle }, actions);
         }
 
         private static byte[] Frame(byte type, params byte[] page)

@@ -78,6 +78,15 @@ namespace EvriNia.Tests.Training
             // A ride on the simulator is not kept.
             Assert.Equal(dravivioActivityState.Finished, activity.State);
             Assert.Empty(manager.ActivityInfos);
+
+            // A rider given a resumed activity rides its warm-up into the main part on it.
+            dravivioActivity resumed = manager.CreateNewActivity();
+            test = new dravivioTrainingFTPTest(240, TimeSpan.FromSeconds(60), TimeSpan.FromSeconds(60)) { WarmUpDuration = TimeSpan.FromSeconds(5) };
+            rider = new dravivioTrainingFTPTestLocalUser(test, user, resumed);
+            test.AddMember(rider);
+            Assert.True(test.Begin());
+            Ride(test, 6);
+            Assert.Equal((true, resumed), (test.IsStarted, rider.Activity));
         }
 
         [Fact]

@@ -99,6 +99,8 @@ namespace alroVel.Device.BLE
                         double? maximumAllowedPowerWithAcceleration = (durationSinceLastInstantPower.TotalSeconds * MaxAllowedInstantPowerChangePerSecond) + lastInstantPowerValueFloat;
                         power = (ushort)Math.Min(powerSetOnSensor, (ushort)maximumAllowedPowerWithAcceleration.Value);
                     }
+                    lastInstantPowerValue = power;
+                    lastInstatPowerTimestamp = DateTime.Now;
 
                     RecordData(new dravivioAttributeValue[] { new dravivioAttributeValue(dravivioAttribute.Power, power) }, ReaderSource.JetBlack);
                 }

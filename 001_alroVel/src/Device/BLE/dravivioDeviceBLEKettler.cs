@@ -53,6 +53,9 @@ namespace alroVel.Device.BLE
                     FinishCommandWithResult(cmd, new dravivioDeviceCommandResult(true));
                     break;
                 case dravivioDeviceCommandType.SetDislaySpeed:
+                    if (cmd.Parameter == null)
+                        return false;
+
                     displaySpeed = (float)cmd.Parameter;
                     FinishCommandWithResult(cmd, new dravivioDeviceCommandResult(true));
                     break;
@@ -171,7 +174,7 @@ namespace alroVel.Device.BLE
                 {
                     this.lastSessionCheck = DateTime.Now;
                     session_clear = true;
-                    if (session_key[0] != newsession[0] || session_key[1] != newsession[1])
+                    if (session_key == null || session_key[0] != newsession[0] || session_key[1] != newsession[1])
                     {
                         this.session_key = newsession;
                         this.initialCommand = false;
@@ -189,14 +192,15 @@ namespace alroVel.Device.BLE
         #region encryption
         byte[] encrypt(byte[] input, byte[] key)
         {
-            AesManaged provider = new AesManaged();
+            using AesManaged provider = new AesManaged();
             provider.KeySize = 128;
             provider.Key = key;
             provider.BlockSize = 128;
             provider.Mode = CipherMode.ECB;
             provider.Padding = PaddingMode.PKCS7;
 
-            return provider.CreateEncryptor(provider.Key, provider.IV).TransformFinalBlock(input, 0, input.Length);
+            using ICryptoTransform encryptor = provider.CreateEncryptor(provider.Key, provider.IV);
+            return encryptor.TransformFinalBlock(input, 0, input.Length);
         }
         #endregion
 

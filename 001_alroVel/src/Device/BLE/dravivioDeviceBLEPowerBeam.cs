@@ -212,40 +212,37 @@ namespace alroVel.Device.BLE
                             if (data[3] == 16)//
                             {
                                 // These replies are ignored until this side has sent mode 0x05.
-                                if (modeInternalStatus != 5)
-                                {
-                                    return;
-                                }
-                                switch (data[9])
-                                {
-                                    case 4:
-                                        {
-                                            log.Info("Power Beam Win BLE calibration cost phase");
-                                            calibrationStatus = dravivioDeviceRollDownCalibrationController.dravivioDeviceRollDownCalibrationStatus.Calibration_Coast;
+                                if (modeInternalStatus == 5)
+                                    switch (data[9])
+                                    {
+                                        case 4:
+                                            {
+                                                log.Info("Power Beam Win BLE calibration cost phase");
+                                                calibrationStatus = dravivioDeviceRollDownCalibrationController.dravivioDeviceRollDownCalibrationStatus.Calibration_Coast;
 
 
 
-                                            break;
-                                        }
-                                    //dobehnul 
-                                    case 5:
-                                        {
-                                            // Roll-down time is a little-endian 16-bit value in
-                                            // milliseconds: bytes 0xFC, 0x0A give 2812 ms, so
-                                            // 2.812 s.
-                                            rollDownTime = (data[4] + data[5] * 256) / 1000F;
-                                            log.Info("Power Beam Win BLE calibration finished successfully");
-                                            calibrationStatus = dravivioDeviceRollDownCalibrationController.dravivioDeviceRollDownCalibrationStatus.Calibration_Success;
-                                            break;
-                                        }
-                                    //fail
-                                    case 6:
-                                        {
-                                            log.Info("Power Beam Win BLE calibration failed");
-                                            calibrationStatus = dravivioDeviceRollDownCalibrationController.dravivioDeviceRollDownCalibrationStatus.Calibration_Failed;
-                                            break;
-                                        }
-                                }
+                                                break;
+                                            }
+                                        //dobehnul 
+                                        case 5:
+                                            {
+                                                // Roll-down time is a little-endian 16-bit value in
+                                                // milliseconds: bytes 0xFC, 0x0A give 2812 ms, so
+                                                // 2.812 s.
+                                                rollDownTime = (data[4] + data[5] * 256) / 1000F;
+                                                log.Info("Power Beam Win BLE calibration finished successfully");
+                                                calibrationStatus = dravivioDeviceRollDownCalibrationController.dravivioDeviceRollDownCalibrationStatus.Calibration_Success;
+                                                break;
+                                            }
+                                        //fail
+                                        case 6:
+                                            {
+                                                log.Info("Power Beam Win BLE calibration failed");
+                                                calibrationStatus = dravivioDeviceRollDownCalibrationController.dravivioDeviceRollDownCalibrationStatus.Calibration_Failed;
+                                                break;
+                                            }
+                                    }
                             }
 
 
@@ -331,9 +328,10 @@ namespace alroVel.Device.BLE
                         {
                             //start
                             calibrationInitSpinDownTime = DateTime.MinValue;
-                            // Both timestamps are cleared so that timeouts and remaining time
-                            // start fresh for this run.
+                            // Both timestamps and the sent mode are cleared so that timeouts,
+                            // remaining time and the mode's writes start fresh for this run.
                             calibrationInitTime = DateTime.MinValue;
+                            modeInternalStatus = 0;
                             calibrationStatus = dravivioDeviceRollDownCalibrationController.dravivioDeviceRollDownCalibrationStatus.Calibration_Init;
                             FinishCommandWithResult(cmd, new dravivioDeviceCommandResult(true));
                         }

@@ -57,8 +57,7 @@ namespace alroVel.Device.BLE
 
                 if ((data[0] & 0x20) > 0)
                 {
-                    // Bit 0x20 raises Middle, the same action as bit 0x02.
-                    onRemoteControlAction(this, RemoteControlActionType.Middle);
+                    onRemoteControlAction(this, RemoteControlActionType.MiddleLong);
                 }
 
                 if ((data[0] & 0x40) > 0)

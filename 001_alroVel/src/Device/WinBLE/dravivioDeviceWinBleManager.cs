@@ -177,9 +177,13 @@ namespace alroVel.Device.WinBLE
                 }
             }
 
-            // The add happens outside the internalDeviceList lock that ManagerLoop and
-            // DestroyDevice take, so it can race with them.
-            internalDeviceList.Add(dev);
+            // Checked again and added under the lock that ManagerLoop and DestroyDevice take.
+            lock (internalDeviceList)
+            {
+                if (IsDeviceCreated(DeviceInfo) == true)
+                    return null;
+                internalDeviceList.Add(dev);
+            }
             CallEvent(_DeviceAdded, dev);
             return dev;
         }

@@ -11,9 +11,10 @@ namespace alroVel.Logging.GA
         {
             if (value < 0)
             {
-                // A negative value is written as '-' followed by the digits of its magnitude.
-                // int.MinValue cannot be negated, so it does not take this path correctly.
-                return '-' + ToBase36(-value);
+                // A negative value is written as '-' followed by the digits of its magnitude. Its
+                // last digit is split off first, as int.MinValue cannot be negated.
+                return '-' + ToBase36(-(value / BASE_36_CIPHERS.Length)).TrimStart('0')
+                    + BASE_36_CIPHERS[-(value % BASE_36_CIPHERS.Length)];
             }
             var targetBase = BASE_36_CIPHERS.Length;
 

@@ -124,6 +124,7 @@ namespace alroVel.Training.Member
 
         public dravivioTrainingLocalUser(dravivioTraining training, dravivioUser user, dravivioActivity activity) : base(training)
         {
+            this.activityManager = new dravivioActivityFileBasedManager(user);
             Init(training, user, activity);
         }
 
