@@ -228,6 +228,8 @@ namespace EvriNia.AR
       try
       {
         listener?.Stop();
+        // Closes the accepted viewer's connection with its stream.
+        client?.Close();
       }
       catch (Exception x)
       {

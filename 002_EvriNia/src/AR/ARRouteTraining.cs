@@ -248,9 +248,9 @@ namespace EvriNia.AR
         }
 
         /// <summary>
-        /// async void, so exceptions from handlers are not observed by the read loop.
+        /// Exceptions from handlers stay in the returned task, unobserved by the read loop.
         /// </summary>
-        private async void ProcessMessage(UnityMessage message)
+        private async Task ProcessMessage(UnityMessage message)
         {
             if (message == null)
             {

@@ -215,10 +215,13 @@ namespace EvriNia.Activities
                 case alroVel.Training.dravivioTrainingType.Erc:
                     _heartFillOpacity = 0.0;
                     ProfileFactory factory = ProfileFactory.CreateFromActivity(activity);
-                    // When no factory can be built, the constructor returns early: _profile stays
-                    // null, _defaultMaxPower stays 0, and the time axis maximum is never set.
+                    // When no factory can be built, _profile stays null and the power axis
+                    // defaults to FTP.
                     if (factory == null)
-                        return;
+                    {
+                        _defaultMaxPower = _ftpPower;
+                        break;
+                    }
 
                     _profile = factory.Build();
                     // Erg profiles keep the FTP scale; other profiles widen it to fit the

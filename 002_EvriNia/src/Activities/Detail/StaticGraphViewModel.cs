@@ -154,10 +154,10 @@ namespace EvriNia.Activities.Detail
                     var factory = ProfileFactory.CreateFromActivity(activity);
                     if (factory == null)
                     {
-                        // Leaving here skips setting the time axis maximum, and the default max
-                        // power stays 0.
-                        return;
-                    } //if noone built a graph? exit instantly
+                        // Without a planned profile, the power axis defaults to the rider's FTP.
+                        _defaultMaxPower = _ftpPower;
+                        break;
+                    }
 
                     _profile = factory.Build();
 

@@ -136,7 +136,9 @@ namespace EvriNia.Routes.Training
             this.AverageHeartRate = message.Lap.Statistic.AttributesStatistics.GetStatisticForAttribute(dravivioAttribute.HR_CALC).Average;
             // Converts metres per second to km/h; for example 10 m/s shows as 36.
             this.AverageSpeed = message.Lap.Statistic.AttributesStatistics.GetStatisticForAttribute(dravivioAttribute.SPEED_REPORT).Average * 3.6f;
-            // A new lap while the panel is shown restarts the full ten-second count.
+            // A new lap while the panel is shown restarts the full ten-second count: Start alone
+            // leaves a running timer's deadline as it is.
+            this.timer.Stop();
             this.timer.Start();
         }
     }
