@@ -2,7 +2,7 @@ using System;
 
 namespace alroVel.Device.BLE
 {
-	public interface dravivioIBleBodnableDevice
+	public interface dravivioIBleBondableDevice
 	{
 		/// <summary>
 		/// Is the device bonded
@@ -16,13 +16,13 @@ namespace alroVel.Device.BLE
 		void StartBonding();
 
 		/// <summary>
-		/// Enters the bodning pass.
+		/// Enters the bonding pass.
 		/// </summary>
 		/// <param name="pass">Pass.</param>
-		void EnterBodningPass(UInt32 pass);
+		void EnterBondingPass(UInt32 pass);
 
-		event Action<dravivioIBleBodnableDevice> BodningPassRequest;
+		event Action<dravivioIBleBondableDevice> BondingPassRequest;
 
-		event Action<dravivioIBleBodnableDevice> BodningStatusChanged;
+		event Action<dravivioIBleBondableDevice> BondingStatusChanged;
 	}
 }
