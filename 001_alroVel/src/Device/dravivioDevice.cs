@@ -76,7 +76,7 @@ namespace alroVel.Device
             get { lock (values) return values.Values.ToArray(); }
         }
 
-        public dravivioDeviceAttributeValue GetCurrectValueByAttribute(dravivioAttribute attributeType)
+        public dravivioDeviceAttributeValue GetCurrentValueByAttribute(dravivioAttribute attributeType)
         {
             dravivioDeviceAttributeValue value;
             lock (values)

@@ -60,7 +60,7 @@ namespace alroVel.Downloader
         }
 
         protected long currentSize;
-        public long CurrectSize
+        public long CurrentSize
         {
             get
             {

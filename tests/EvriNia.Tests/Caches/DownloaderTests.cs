@@ -93,12 +93,12 @@ namespace EvriNia.Tests.Caches
             Task<bool> finished = Finished(downloader);
             downloader.StartDownloading();
 
-            await WaitUntil(() => downloader.CurrectSize > 0);
+            await WaitUntil(() => downloader.CurrentSize > 0);
             downloader.Pause();
             await paused.Task.WaitAsync(TimeSpan.FromSeconds(10));
             await Task.Delay(200);  // the stopped transfer lets go of its state after the event
-            Assert.InRange(downloader.CurrectSize, 1, 200 * 1024 - 1);
-            Assert.Equal(downloader.CurrectSize, new FileInfo(file).Length);
+            Assert.InRange(downloader.CurrentSize, 1, 200 * 1024 - 1);
+            Assert.Equal(downloader.CurrentSize, new FileInfo(file).Length);
 
             downloader.Resume();
             Assert.True(await finished);
@@ -113,7 +113,7 @@ namespace EvriNia.Tests.Caches
             Task<bool> finished = Finished(downloader);
             downloader.StartDownloading();
 
-            await WaitUntil(() => downloader.CurrectSize > 0);
+            await WaitUntil(() => downloader.CurrentSize > 0);
             downloader.CancelDownload();
 
             Assert.False(await finished);

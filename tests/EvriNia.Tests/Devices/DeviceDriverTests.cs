@@ -51,7 +51,7 @@ namespace EvriNia.Tests.Devices
                 RemoteControlActionType.RightLong, RemoteControlActionType.Left, RemoteControlActionType.Left, RemoteControlActionType.Left }, actions);
 
             d.Receive(BleApi.GUID_CHAR_POWER, 0, 0, 5, 0);
-            Assert.Null(d.GetCurrectValueByAttribute(dravivioAttribute.Power));
+            Assert.Null(d.GetCurrentValueByAttribute(dravivioAttribute.Power));
             d.Receive(BleApi.GUID_CHAR_POWER, 0, 0, 150, 0);
             Assert.Equal(150, d.Value(dravivioAttribute.Power));
             Assert.NotNull(d.Run(dravivioDeviceCommandType.SetDislaySpeed, 8.5f).Result);

@@ -129,17 +129,17 @@ namespace EvriNia.Tests.Devices
                 dravivioDeviceMockInfo mock = devices.Devices.Select(d => d.DeviceInfo).OfType<dravivioDeviceMockInfo>().Single();
 
                 devices.Trainer.SetPower(200);
-                Assert.Equal(200, reader.GetCurrectValueByAttribute(dravivioAttribute.Power).Value);
-                double flat = reader.GetCurrectValueByAttribute(dravivioAttribute.Speed).Value;
+                Assert.Equal(200, reader.GetCurrentValueByAttribute(dravivioAttribute.Power).Value);
+                double flat = reader.GetCurrentValueByAttribute(dravivioAttribute.Speed).Value;
                 Assert.InRange(flat, 8.5, 9.5);
 
                 mock.Power = 200;
                 devices.Trainer.SetSelectedResistanceMode(dravivioDeviceTrainerControlMode.SlopeControl);
                 devices.Trainer.SetSlope(5f);
                 devices.Trainer.SetPower(300);
-                Assert.Equal(200, reader.GetCurrectValueByAttribute(dravivioAttribute.Power).Value);
-                Assert.InRange(reader.GetCurrectValueByAttribute(dravivioAttribute.Speed).Value, 3, 5);
-                Assert.Equal(85, reader.GetCurrectValueByAttribute(dravivioAttribute.Cadence).Value);
+                Assert.Equal(200, reader.GetCurrentValueByAttribute(dravivioAttribute.Power).Value);
+                Assert.InRange(reader.GetCurrentValueByAttribute(dravivioAttribute.Speed).Value, 3, 5);
+                Assert.Equal(85, reader.GetCurrentValueByAttribute(dravivioAttribute.Cadence).Value);
             }
         }
 

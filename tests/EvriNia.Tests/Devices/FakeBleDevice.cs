@@ -53,7 +53,7 @@ namespace EvriNia.Tests.Devices
 
         public double Value(dravivioAttribute attribute)
         {
-            return GetCurrectValueByAttribute(attribute).Value;
+            return GetCurrentValueByAttribute(attribute).Value;
         }
 
         public byte[] LastWrite(Guid characteristic)
@@ -64,7 +64,7 @@ namespace EvriNia.Tests.Devices
 
         public void ReadCharacteristicData(Guid characteristic) { Reads.Add(characteristic); }
         public bool WriteCharacteristicData(Guid characteristic, byte[] data, bool withResponse = false, bool wait = true) { return false; }
-        public bool SupportCharacterictic(Guid characteristic) { return true; }
+        public bool SupportCharacteristic(Guid characteristic) { return true; }
         public bool SupportService(Guid service) { return true; }
         public event CharacteristicDataEvent OnBleDataReceived { add { } remove { } }
     }

@@ -34,7 +34,7 @@ namespace EvriNia.Tests.Training
 
         internal static double Trainer(dravivioUser user, dravivioAttribute attribute)
         {
-            return user.DeviceManager.Trainer.ResistanceControllerDevice.GetCurrectValueByAttribute(attribute).Value;
+            return user.DeviceManager.Trainer.ResistanceControllerDevice.GetCurrentValueByAttribute(attribute).Value;
         }
 
         private static float[] Power(dravivioActivity activity)

@@ -168,7 +168,7 @@ namespace alroVel.Device.BLE
                     //uz muzeme kontrlovat zda uz vyrovnala svou slozku autosctu
 
 
-                    dravivioDeviceAttributeValue att = controlledDevice.GetCurrectValueByAttribute(dravivioAttribute.Speed);
+                    dravivioDeviceAttributeValue att = controlledDevice.GetCurrentValueByAttribute(dravivioAttribute.Speed);
                     double speed = 0;
                     if (att != null && att.IsValid) speed = att.Value; //speed m/s
                     // Required speed is in km/h and the attribute in m/s: 30 / 3.6 gives about
@@ -360,7 +360,7 @@ namespace alroVel.Device.BLE
                 //aktualni rychlost
                 case dravivioDeviceCommandType.GetRollDownCalibrationSpeed:
                     {
-                        dravivioDeviceAttributeValue att = controlledDevice.GetCurrectValueByAttribute(dravivioAttribute.Speed);
+                        dravivioDeviceAttributeValue att = controlledDevice.GetCurrentValueByAttribute(dravivioAttribute.Speed);
                         double speed = 0;
                         if (att != null && att.IsValid) speed = att.Value; //speed m/s
 

@@ -37,7 +37,7 @@ namespace alroVel.Device.BLE
         /// </summary>
         /// <param name="characteristic"></param>
         /// <returns></returns>
-        bool SupportCharacterictic(Guid characteristic);
+        bool SupportCharacteristic(Guid characteristic);
         /// <summary>
         /// Return true, if given service is supported
         /// </summary>

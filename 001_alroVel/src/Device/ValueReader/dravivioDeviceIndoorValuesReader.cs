@@ -37,22 +37,22 @@ namespace alroVel.Device.ValueReader
             get
             {
                 return devices.SelectMany(d => d.CurrentValues).Select(v => v.Attribute).Distinct()
-                    .Select(GetCurrectValueByAttribute).ToArray();
+                    .Select(GetCurrentValueByAttribute).ToArray();
             }
         }
 
         /// <summary>
         /// The first valid value of the attribute, else the first one at all (null: none).
         /// </summary>
-        public dravivioDeviceAttributeValue GetCurrectValueByAttribute(dravivioAttribute attribute)
+        public dravivioDeviceAttributeValue GetCurrentValueByAttribute(dravivioAttribute attribute)
         {
-            dravivioDeviceAttributeValue[] values = devices.Select(d => d.GetCurrectValueByAttribute(attribute)).Where(v => v != null).ToArray();
+            dravivioDeviceAttributeValue[] values = devices.Select(d => d.GetCurrentValueByAttribute(attribute)).Where(v => v != null).ToArray();
             return values.FirstOrDefault(v => v.IsValid) ?? values.FirstOrDefault();
         }
 
         private void Device_NewValue(dravivioDeviceAttributeValue value)
         {
-            if (GetCurrectValueByAttribute(value.Attribute) == value)
+            if (GetCurrentValueByAttribute(value.Attribute) == value)
                 CallEvent(_ValueChanged, value);
         }
 

@@ -17,7 +17,7 @@ namespace alroVel.Device.ValueReader
         /// Returns current data for given attribute
         /// </summary>
         /// <param name="AttributeType"></param>
-        dravivioDeviceAttributeValue GetCurrectValueByAttribute(dravivioAttribute AttributeType);
+        dravivioDeviceAttributeValue GetCurrentValueByAttribute(dravivioAttribute AttributeType);
 
         /// <summary>
         /// Eventuje nově napocítanou hodnotu

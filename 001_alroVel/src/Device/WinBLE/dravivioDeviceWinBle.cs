@@ -131,7 +131,7 @@ namespace alroVel.Device.WinBLE
             return controller != null && controller.Write(characteristic, data, withResponse);
         }
 
-        public bool SupportCharacterictic(Guid characteristic)
+        public bool SupportCharacteristic(Guid characteristic)
         {
             return ControllerOf(characteristic) != null;
         }

@@ -468,7 +468,7 @@ namespace alroVel.Training.Member
         /// </summary>
         protected void UpdateSpeedAndDistance(double slope)
         {
-            dravivioDeviceAttributeValue powerValue = reader.GetCurrectValueByAttribute(dravivioAttribute.Power);
+            dravivioDeviceAttributeValue powerValue = reader.GetCurrentValueByAttribute(dravivioAttribute.Power);
             _speed = powerValue != null && powerValue.IsValid ? GetSpeedFromWat(powerValue.Value, slope) : 0;
             _elapsedDistance += (training.ElapsedTime - _lastElapsedTime) * _speed;
             _lastElapsedTime = training.ElapsedTime;
@@ -742,7 +742,7 @@ namespace alroVel.Training.Member
                     //soucasny cas
                     double newElapsedTime = RunningActivity.TimeseriesDuration().TotalSeconds;
 
-                    dravivioDeviceAttributeValue powerValue = reader.GetCurrectValueByAttribute(dravivioAttribute.Power);
+                    dravivioDeviceAttributeValue powerValue = reader.GetCurrentValueByAttribute(dravivioAttribute.Power);
                     if (powerValue != null && powerValue.IsValid)
                     {
                         double watValue = powerValue.Value;
@@ -778,7 +778,7 @@ namespace alroVel.Training.Member
 
             //check pedaling
             double powerValue = 0;
-            dravivioDeviceAttributeValue powerValueDev = reader.GetCurrectValueByAttribute(dravivioAttribute.Power);
+            dravivioDeviceAttributeValue powerValueDev = reader.GetCurrentValueByAttribute(dravivioAttribute.Power);
             if (powerValueDev != null && powerValueDev.IsValid)
             {
                 powerValue = powerValueDev.Value;
