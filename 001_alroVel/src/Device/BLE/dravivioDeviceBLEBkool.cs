@@ -50,8 +50,8 @@ namespace alroVel.Device.BLE
 		public dravivioDeviceBLEBkool(dravivioDeviceBLEController.writeAction writeMethod,
            dravivioDeviceBLEController.FinishCommandWithResultDelegate commandMethod,
            dravivioIBleDevice controlledDevice,
-           dravivioDeviceBLEController.recordAction recMthod):
-            base(writeMethod, commandMethod, controlledDevice, recMthod)
+           dravivioDeviceBLEController.recordAction recMethod):
+            base(writeMethod, commandMethod, controlledDevice, recMethod)
         {
 
         }
@@ -127,11 +127,11 @@ namespace alroVel.Device.BLE
 			bool res = false;
 			if (Settings != null)
 			{
-				dravivioDeviceUserDefinedEnvironment udSetings = Settings as dravivioDeviceUserDefinedEnvironment;
-				if (udSetings != null)
+				dravivioDeviceUserDefinedEnvironment udSettings = Settings as dravivioDeviceUserDefinedEnvironment;
+				if (udSettings != null)
 				{
-					res = res || (udSetings.User.Weight != _lastSendUserWeight);
-					res = res || (udSetings.Bike.Weight != _lastSendBikeWeight);
+					res = res || (udSettings.User.Weight != _lastSendUserWeight);
+					res = res || (udSettings.Bike.Weight != _lastSendBikeWeight);
 				}
 			}
 			res = res || (elapsed.TotalSeconds > 5 * 60);
@@ -237,11 +237,11 @@ namespace alroVel.Device.BLE
 			float userWeight = _lastSendUserWeight;
 			if (Settings != null)
 			{
-				dravivioDeviceUserDefinedEnvironment udSetings = Settings as dravivioDeviceUserDefinedEnvironment;
-				if (udSetings != null)
+				dravivioDeviceUserDefinedEnvironment udSettings = Settings as dravivioDeviceUserDefinedEnvironment;
+				if (udSettings != null)
 				{
-					bikeWeight = udSetings.Bike.Weight;
-					userWeight = udSetings.User.Weight;
+					bikeWeight = udSettings.Bike.Weight;
+					userWeight = udSettings.User.Weight;
 				}
 			}
 			_lastSendUserWeight = userWeight;

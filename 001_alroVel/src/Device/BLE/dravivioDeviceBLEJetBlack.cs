@@ -12,15 +12,15 @@ namespace alroVel.Device.BLE
         private const float JetBlackResistanceSetIntervalInSec = 1f;
         private const ushort MaxAllowedInstantPowerChangePerSecond = 75;
 
-        public dravivioDeviceBLEJetBlack(dravivioDeviceBLEController.writeAction writeMethod, FinishCommandWithResultDelegate commandMethod, dravivioIBleDevice controlledDevice, recordAction recMthod)
-            : base(writeMethod, commandMethod, controlledDevice, recMthod)
+        public dravivioDeviceBLEJetBlack(dravivioDeviceBLEController.writeAction writeMethod, FinishCommandWithResultDelegate commandMethod, dravivioIBleDevice controlledDevice, recordAction recMethod)
+            : base(writeMethod, commandMethod, controlledDevice, recMethod)
         {
             controlledDevice.ConnectionStatusChanged += ControlledDevice_ConnectionStatusChanged;
         }
 
         public static byte[] SimulationModeCommand(double slope, double rollingResistanceCoef, double windResistanceCoef, double windSpeed, double draftingFactor)
         {
-            byte[] command = ControlComandMessageTemplate();
+            byte[] command = ControlCommandMessageTemplate();
 
             byte rawWindResistance = (byte)(MathHelper.Clamp(windResistanceCoef, 0.0, 1.86) * 100.0);
             byte rawWindSpeed = (byte)(MathHelper.Clamp(windSpeed, -35.0, 35.0) * 3.6 + 127.0);
@@ -40,7 +40,7 @@ namespace alroVel.Device.BLE
 
         public static byte[] TargetPowerCommand(int targetPower)
         {
-            byte[] command = ControlComandMessageTemplate();
+            byte[] command = ControlCommandMessageTemplate();
 
             int rawTargetPower = MathHelper.Clamp(targetPower, 0, 4000) * 4;
             command[2] = (byte)(rawTargetPower & 0x00FF);
@@ -51,7 +51,7 @@ namespace alroVel.Device.BLE
 
         public static byte[] UserConfigurationCommand(double userWeight, double bikeWeight, double wheelDiameter)
         {
-            byte[] command = ControlComandMessageTemplate();
+            byte[] command = ControlCommandMessageTemplate();
 
             ushort rawUserWeight = (ushort)(MathHelper.Clamp(userWeight, 0.0, 655.0) * 100.0);
             ushort rawBikeWeight = (ushort)(MathHelper.Clamp(bikeWeight, 0.0, 50.0) * 20.0);
@@ -92,7 +92,7 @@ namespace alroVel.Device.BLE
 
                     if (lastInstantPowerValue != null)
                     {
-                        TimeSpan durationSinceLastInstantPower = DateTime.Now.Subtract(lastInstatPowerTimestamp);
+                        TimeSpan durationSinceLastInstantPower = DateTime.Now.Subtract(lastInstantPowerTimestamp);
 
                         ushort powerSetOnSensor = power;
                         double? lastInstantPowerValueFloat = lastInstantPowerValue;
@@ -100,7 +100,7 @@ namespace alroVel.Device.BLE
                         power = (ushort)Math.Min(powerSetOnSensor, (ushort)maximumAllowedPowerWithAcceleration.Value);
                     }
                     lastInstantPowerValue = power;
-                    lastInstatPowerTimestamp = DateTime.Now;
+                    lastInstantPowerTimestamp = DateTime.Now;
 
                     RecordData(new dravivioAttributeValue[] { new dravivioAttributeValue(dravivioAttribute.Power, power) }, ReaderSource.JetBlack);
                 }
@@ -180,7 +180,7 @@ namespace alroVel.Device.BLE
             return true;
         }
 
-        private static byte[] ControlComandMessageTemplate()
+        private static byte[] ControlCommandMessageTemplate()
         {
             byte[] command = new byte[20];
             for (int index = 0; index < command.Length; index++)
@@ -198,7 +198,7 @@ namespace alroVel.Device.BLE
                 lastSendResistance = DateTime.MinValue;
                 lastSendUserSettings = DateTime.MinValue;
                 lastSendWindResistance = DateTime.MinValue;
-                lastInstatPowerTimestamp = DateTime.MinValue;
+                lastInstantPowerTimestamp = DateTime.MinValue;
                 lastUserConfigurationSend = DateTime.MinValue;
                 lastSlowChangeSensorData = null;
                 lastRawGradeOnSensor = null;
@@ -305,7 +305,7 @@ namespace alroVel.Device.BLE
         }
 
         private System.Nullable<ushort> lastInstantPowerValue = null;
-        private DateTime lastInstatPowerTimestamp = DateTime.MinValue;
+        private DateTime lastInstantPowerTimestamp = DateTime.MinValue;
         private DateTime lastSendResistance = DateTime.MinValue;
         private DateTime lastSendUserSettings = DateTime.MinValue;
         private DateTime lastSendWindResistance = DateTime.MinValue;

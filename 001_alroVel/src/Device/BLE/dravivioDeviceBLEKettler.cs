@@ -16,8 +16,8 @@ namespace alroVel.Device.BLE
     {
         public event RemoteControlAction onRemoteControlAction;
 
-        public dravivioDeviceBLEKettler(dravivioTrainerType trainerType, writeAction writeMethod, FinishCommandWithResultDelegate commandMethod, dravivioIBleDevice controlledDevice, recordAction recMthod)
-            : base(writeMethod, commandMethod, controlledDevice, recMthod)
+        public dravivioDeviceBLEKettler(dravivioTrainerType trainerType, writeAction writeMethod, FinishCommandWithResultDelegate commandMethod, dravivioIBleDevice controlledDevice, recordAction recMethod)
+            : base(writeMethod, commandMethod, controlledDevice, recMethod)
         {
         }
 

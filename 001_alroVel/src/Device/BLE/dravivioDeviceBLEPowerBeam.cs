@@ -104,19 +104,19 @@ namespace alroVel.Device.BLE
                 // A change of mode resets the counter and last-send time, so the new mode goes out
                 // on this very call.
                 modeInternalStatus = modeInternal;
-                modeIntrnalSendCount = 0;
+                modeInternalSendCount = 0;
                 modeInternalLastSend = DateTime.MinValue;
             }
 
             // Each mode is written at most once per second and at most five times; after the fifth
             // write this method sends nothing until the mode changes.
-            if ((DateTime.Now.Subtract(modeInternalLastSend).TotalSeconds < 1) || modeIntrnalSendCount == 5)
+            if ((DateTime.Now.Subtract(modeInternalLastSend).TotalSeconds < 1) || modeInternalSendCount == 5)
             {
                 return;
             }
             else
             {
-                modeIntrnalSendCount++;
+                modeInternalSendCount++;
                 modeInternalLastSend = DateTime.Now;
             }
             mess[2] = (byte)modeInternalStatus;
@@ -132,7 +132,7 @@ namespace alroVel.Device.BLE
         }
 
         int modeInternalStatus = 0;
-        int modeIntrnalSendCount = 0;
+        int modeInternalSendCount = 0;
         DateTime modeInternalLastSend = DateTime.MinValue;
 
         protected override void SendData()
@@ -157,7 +157,7 @@ namespace alroVel.Device.BLE
 
         }
 
-        public override void ReceiveData(Guid charactrerictic, byte[] data)
+        public override void ReceiveData(Guid characteristic, byte[] data)
         {
             lock (this)
             {
@@ -200,7 +200,7 @@ namespace alroVel.Device.BLE
                     }
                 }
 
-                if (charactrerictic == BleApi.GUID_CHAR_POWERBEAM)
+                if (characteristic == BleApi.GUID_CHAR_POWERBEAM)
                 {
                     if (calibrationStatus == dravivioDeviceRollDownCalibrationController.dravivioDeviceRollDownCalibrationStatus.Calibration_Init || calibrationStatus == dravivioDeviceRollDownCalibrationController.dravivioDeviceRollDownCalibrationStatus.Calibration_Progress || calibrationStatus == dravivioDeviceRollDownCalibrationController.dravivioDeviceRollDownCalibrationStatus.Calibration_Coast)
                     {
@@ -278,7 +278,7 @@ namespace alroVel.Device.BLE
                 }
             }
             // The base class still receives every packet, including calibration replies.
-            base.ReceiveData(charactrerictic, data);
+            base.ReceiveData(characteristic, data);
         }
 
         public override bool StartCommand(dravivioDeviceCommand cmd)

@@ -23,14 +23,14 @@ namespace alroVel.Device.BlueGiga.DeviceType
 		/// Callback handed to the controller. It overwrites the whole supported command list with
 		/// the one the controller reports.
 		/// </summary>
-		void OnCommnadsSettigsChange(dravivioDeviceCommandType[] newCommnadsList)
+		void OnCommandsSettingsChange(dravivioDeviceCommandType[] newCommandsList)
 		{
-			supportedCommands = newCommnadsList;
+			supportedCommands = newCommandsList;
 		}
 
 		protected override void SetupController()
 		{
-			_controller = new dravivioDeviceBLETacxFEC(WriteData, FinishCommandWithResult, this, RecordValue, OnCommnadsSettigsChange);
+			_controller = new dravivioDeviceBLETacxFEC(WriteData, FinishCommandWithResult, this, RecordValue, OnCommandsSettingsChange);
 			((dravivioDeviceBLETacxFEC)_controller).IgnoreConfirmation = false;
 		}
 

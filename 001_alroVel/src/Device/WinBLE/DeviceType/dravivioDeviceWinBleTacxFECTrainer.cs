@@ -15,9 +15,9 @@ namespace alroVel.Device.WinBLE.DeviceType
         /// <summary>
         /// The FE-C driver can change the set of commands this device reports as supported.
         /// </summary>
-        private void OnCommnadsSettigsChange(dravivioDeviceCommandType[] newCommnadsList)
+        private void OnCommandsSettingsChange(dravivioDeviceCommandType[] newCommandsList)
         {
-            this.supportedCommands = newCommnadsList;
+            this.supportedCommands = newCommandsList;
         }
 
         protected override void SetupController()
@@ -26,7 +26,7 @@ namespace alroVel.Device.WinBLE.DeviceType
                 FinishCommandWithResult,
                 this,
                 RecordValue,
-                OnCommnadsSettigsChange);
+                OnCommandsSettingsChange);
 
             ((dravivioDeviceBLETacxFEC)_controller).IgnoreConfirmation = true;
         }
