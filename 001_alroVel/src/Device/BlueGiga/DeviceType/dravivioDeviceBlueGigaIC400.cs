@@ -12,8 +12,8 @@ namespace alroVel.Device.BlueGiga.DeviceType
 		/// Each attribute has its own smoother, so power and cadence samples never mix. Both take 5
 		/// and a 3 s span.
 		/// </summary>
-		private dravivioDeviceValueSmooting cadSmooter = new dravivioDeviceValueSmooting(5, TimeSpan.FromSeconds(3));
-		private dravivioDeviceValueSmooting pwrSmooter = new dravivioDeviceValueSmooting(5, TimeSpan.FromSeconds(3));
+		private dravivioDeviceValueSmoothing cadSmoother = new dravivioDeviceValueSmoothing(5, TimeSpan.FromSeconds(3));
+		private dravivioDeviceValueSmoothing pwrSmoother = new dravivioDeviceValueSmoothing(5, TimeSpan.FromSeconds(3));
 
 		public dravivioDeviceBlueGigaIC400() : base()
 		{
@@ -31,12 +31,12 @@ namespace alroVel.Device.BlueGiga.DeviceType
 		{
 			if (atr == dravivioAttribute.Power)
 			{
-				base.RecordValue(atr, pwrSmooter.RecordValue(value), priority);
+				base.RecordValue(atr, pwrSmoother.RecordValue(value), priority);
 				return;
 			}
 			if (atr == dravivioAttribute.Cadence)
 			{
-				base.RecordValue(atr, cadSmooter.RecordValue(value), priority);
+				base.RecordValue(atr, cadSmoother.RecordValue(value), priority);
 				return;
 			}
 			base.RecordValue(atr, value, priority);

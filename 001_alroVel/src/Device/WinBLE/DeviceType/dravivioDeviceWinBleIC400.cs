@@ -12,13 +12,13 @@ namespace alroVel.Device.WinBLE.DeviceType
             {
                 // Power and cadence each pass through their own smoother; other attributes are
                 // recorded unchanged.
-                base.RecordValue(atr, pwrSmooter.RecordValue(value), priority);
+                base.RecordValue(atr, pwrSmoother.RecordValue(value), priority);
                 return;
             }
 
             if (atr == dravivioAttribute.Cadence)
             {
-                base.RecordValue(atr, cadSmooter.RecordValue(value), priority);
+                base.RecordValue(atr, cadSmoother.RecordValue(value), priority);
                 return;
             }
 
@@ -26,13 +26,13 @@ namespace alroVel.Device.WinBLE.DeviceType
         }
 
         /// <summary>
-        /// cadence smooter
+        /// cadence smoother
         /// </summary>
-        private dravivioDeviceValueSmooting cadSmooter = new dravivioDeviceValueSmooting(5, TimeSpan.FromSeconds(3));
+        private dravivioDeviceValueSmoothing cadSmoother = new dravivioDeviceValueSmoothing(5, TimeSpan.FromSeconds(3));
         /// <summary>
-        /// power smooter 
+        /// power smoother 
         /// </summary>
-        private dravivioDeviceValueSmooting pwrSmooter = new dravivioDeviceValueSmooting(5, TimeSpan.FromSeconds(3));
+        private dravivioDeviceValueSmoothing pwrSmoother = new dravivioDeviceValueSmoothing(5, TimeSpan.FromSeconds(3));
  
  
         public dravivioDeviceWinBleIC400()

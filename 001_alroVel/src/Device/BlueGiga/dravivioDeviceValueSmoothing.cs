@@ -7,13 +7,13 @@ namespace alroVel.Device.BlueGiga
     /// <summary>
     /// Moving average over the last values recorded within a time window.
     /// </summary>
-    public class dravivioDeviceValueSmooting
+    public class dravivioDeviceValueSmoothing
     {
         private readonly int maxCount;
         private readonly TimeSpan window;
         private readonly Queue<KeyValuePair<DateTime, double>> values = new Queue<KeyValuePair<DateTime, double>>();
 
-        public dravivioDeviceValueSmooting(int maxCount, TimeSpan window)
+        public dravivioDeviceValueSmoothing(int maxCount, TimeSpan window)
         {
             this.maxCount = maxCount;
             this.window = window;
