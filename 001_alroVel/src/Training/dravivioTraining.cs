@@ -47,7 +47,7 @@ namespace alroVel.Training
         /// <summary>
         /// W the trainers hold during the warm-up.
         /// </summary>
-        public double WarmpUpResistance { get; set; }
+        public double WarmUpResistance { get; set; }
 
         /// <summary>
         /// W the trainers hold during the cool-down.

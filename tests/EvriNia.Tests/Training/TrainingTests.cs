@@ -186,7 +186,7 @@ namespace EvriNia.Tests.Training
 
             dravivioTrainingFreeride ride = new dravivioTrainingFreeride()
             {
-                WarmUpDuration = TimeSpan.FromSeconds(5), WarmpUpResistance = 120,
+                WarmUpDuration = TimeSpan.FromSeconds(5), WarmUpResistance = 120,
                 CoolDownDuration = TimeSpan.FromSeconds(5), CoolDownResistance = 90
             };
             List<string> parts = new List<string>();

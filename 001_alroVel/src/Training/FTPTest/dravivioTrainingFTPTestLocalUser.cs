@@ -43,9 +43,9 @@ namespace alroVel.Training.FTPTest
 
         protected override void training_TrainingStarted(dravivioTraining training)
         {
-            if (DeviceContoroller != null)
+            if (DeviceController != null)
             {
-                DeviceContoroller.TrainingDisplayText = ACTIVITY_NAME;
+                DeviceController.TrainingDisplayText = ACTIVITY_NAME;
             }
 
             base.training_TrainingStarted(training);

@@ -202,17 +202,17 @@ namespace alroVel.Training.Member
 
         public virtual void SetUpDeviceResistanceText()
         {
-            if (DeviceContoroller == null)
+            if (DeviceController == null)
                 return;
 
             // If both phases were active, the cool-down text would overwrite the warm-up text.
             if (training.WarmUpActive)
             {
-                DeviceContoroller.ResistanceText = training.WarmpUpResistance.ToString();
+                DeviceController.ResistanceText = training.WarmUpResistance.ToString();
             }
             if (training.CoolDownActive)
             {
-                DeviceContoroller.ResistanceText = training.CoolDownResistance.ToString();
+                DeviceController.ResistanceText = training.CoolDownResistance.ToString();
             }
         }
 
@@ -271,7 +271,7 @@ namespace alroVel.Training.Member
             if (trainer.ResistanceControllerDevice != null)
             {
                 ResistanceControlDisconnected = trainer.ResistanceControllerDevice.ConnectionStatus != dravivioDeviceConnectionStatus.DeviceConnected;
-                trainer.ResistanceControllerDevice.ConnectionStatusChanged += ResistanceContorollerDevice_ConnectionStatusChanged;
+                trainer.ResistanceControllerDevice.ConnectionStatusChanged += ResistanceControllerDevice_ConnectionStatusChanged;
             }
 
             reader = new dravivioDeviceIndoorValuesReader(user.DeviceManager, trainer);
@@ -314,10 +314,10 @@ namespace alroVel.Training.Member
         /// A disconnect is reported only if it still holds 5 seconds later; a reconnect clears the
         /// flag at once and cancels the pending check.
         /// </summary>
-        private void ResistanceContorollerDevice_ConnectionStatusChanged(dravivioDevice dev)
+        private void ResistanceControllerDevice_ConnectionStatusChanged(dravivioDevice dev)
         {
-            bool newConnectionStatuProblem = trainer.ResistanceControllerDevice.ConnectionStatus != dravivioDeviceConnectionStatus.DeviceConnected;
-            if(newConnectionStatuProblem && !ResistanceControlDisconnected)
+            bool newConnectionStatusProblem = trainer.ResistanceControllerDevice.ConnectionStatus != dravivioDeviceConnectionStatus.DeviceConnected;
+            if(newConnectionStatusProblem && !ResistanceControlDisconnected)
             {
                 // Only one delayed check runs at a time; later drops during those 5 seconds do not
                 // restart it.
@@ -329,7 +329,7 @@ namespace alroVel.Training.Member
                         resistanceDisconnectTimer = null;
                     }, null, 5000, Timeout.Infinite);
                 }
-            }else if(!newConnectionStatuProblem)
+            }else if(!newConnectionStatusProblem)
             {
                 if(resistanceDisconnectTimer != null)
                 {
@@ -346,11 +346,11 @@ namespace alroVel.Training.Member
             return HOTCALIBRATION_DEFAULT_RESUME_POWER;
         }
 
-        protected void SetDeviceContorollerText(String text)
+        protected void SetDeviceControllerText(String text)
         {
-            if (DeviceContoroller != null)
+            if (DeviceController != null)
             {
-                DeviceContoroller.TrainingDisplayText = text;
+                DeviceController.TrainingDisplayText = text;
             }
         }
 
@@ -366,13 +366,13 @@ namespace alroVel.Training.Member
 
         private void training_TrainingPaused(dravivioTraining training)
         {
-            DeviceContoroller?.PauseTraining();
+            DeviceController?.PauseTraining();
             pauseStartTime = DateTime.Now;
         }
 
         private void training_TrainingResume(dravivioTraining training)
         {
-            DeviceContoroller?.ResumeTraining();
+            DeviceController?.ResumeTraining();
         }
 
         protected virtual String GetActivityName()
@@ -392,7 +392,7 @@ namespace alroVel.Training.Member
 
         protected virtual void training_CoolDownFinished(dravivioTraining training)
         {
-            DeviceContoroller?.EndTraining();
+            DeviceController?.EndTraining();
 
             FinishOrDeleteActivity(coolDownActivity);
         }
@@ -411,7 +411,7 @@ namespace alroVel.Training.Member
             // seconds before now.
             coolDownActivity.StartTime = DateTime.Now.Add(TimeSpan.FromSeconds(2));
 
-            SetDeviceContorollerText(coolDownActivity.ActivityName);
+            SetDeviceControllerText(coolDownActivity.ActivityName);
         }
 
         private void remControl_onRemoteControlAction(dravivioIDeviceRemoteControl remControl, RemoteControlActionType action)
@@ -431,12 +431,12 @@ namespace alroVel.Training.Member
             warmUpActivity.DeviceType = trainer.TrainerType.GetFullName();
             warmUpActivity.StartTime = DateTime.Now.Subtract(TimeSpan.FromSeconds(2));
 
-            SetDeviceContorollerText(warmUpActivity.ActivityName);
+            SetDeviceControllerText(warmUpActivity.ActivityName);
         }
 
         protected virtual void training_WarmUpFinished(dravivioTraining training)
         {
-            DeviceContoroller?.EndTraining();
+            DeviceController?.EndTraining();
 
             FinishOrDeleteActivity(warmUpActivity);
         }
@@ -487,7 +487,7 @@ namespace alroVel.Training.Member
             mainActivity.DeviceType = trainer.TrainerType.GetFullName();
             mainActivity.StartTime = DateTime.Now;
 
-            SetDeviceContorollerText(mainActivity.ActivityName);
+            SetDeviceControllerText(mainActivity.ActivityName);
 
             CreateLap();
         }
@@ -508,7 +508,7 @@ namespace alroVel.Training.Member
             currentLap.Statistic.Refresh(mainActivity, currentLap, final);
         }
 
-        protected dravivioIDeviceTrainingController DeviceContoroller
+        protected dravivioIDeviceTrainingController DeviceController
         {
             get
             {
@@ -521,7 +521,7 @@ namespace alroVel.Training.Member
 
         protected override void training_TrainingFinished(dravivioTraining training)
         {
-            DeviceContoroller?.EndTraining();
+            DeviceController?.EndTraining();
 
             // An activity that is already finished, for example deleted earlier, is not saved or
             // deleted again.
@@ -564,7 +564,7 @@ namespace alroVel.Training.Member
 
             if (trainer.ResistanceControllerDevice != null)
             {
-                trainer.ResistanceControllerDevice.ConnectionStatusChanged -= ResistanceContorollerDevice_ConnectionStatusChanged;
+                trainer.ResistanceControllerDevice.ConnectionStatusChanged -= ResistanceControllerDevice_ConnectionStatusChanged;
 
                 trainer.SetSelectedResistanceMode(dravivioDeviceTrainerControlMode.PowerControl);
                 trainer.SetPower(HOTCALIBRATION_DEFAULT_RESUME_POWER);
@@ -724,7 +724,7 @@ namespace alroVel.Training.Member
             if (training.WarmUpActive && !training.HotCalibrationInProgress)
             {
                 trainer.SetSelectedResistanceMode(dravivioDeviceTrainerControlMode.PowerControl);
-                trainer.SetPower(training.WarmpUpResistance);
+                trainer.SetPower(training.WarmUpResistance);
             }
 
             if (training.CoolDownActive)
@@ -844,7 +844,7 @@ namespace alroVel.Training.Member
 
             valuesCount = 0;
 
-            DeviceContoroller?.StartTraining();
+            DeviceController?.StartTraining();
         }
 
         private bool FinishOrDeleteActivity(dravivioActivity activity)
