@@ -12,7 +12,7 @@ namespace alroVel.Activity
         private double _startDistance;
         private double _endDistance;
         private string _name;
-        private dravivioActivityStatistic _statisctic;
+        private dravivioActivityStatistic _statistic;
 
         public string Name
         {
@@ -22,8 +22,8 @@ namespace alroVel.Activity
 
         public dravivioActivityStatistic Statistic
         {
-            get { return _statisctic; }
-            set { _statisctic = value; }
+            get { return _statistic; }
+            set { _statistic = value; }
         }
 
         [DefaultValue(0d)]
