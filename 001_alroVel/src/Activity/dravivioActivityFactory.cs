@@ -134,7 +134,7 @@ namespace alroVel.Activity
             // The "timeseries" value arrives as an encoded string and is decoded into an array
             // here.
             JArray encodedJson = (JArray)dravivioJsonConvertor.ParseEncodedJson(dravivioJsonConvertor.GetString(json, "timeseries", null));
-            foreach (JObject item in (JArray)encodedJson)
+            foreach (JObject item in encodedJson)
             {
                 dravivioActivityTimeseries ts = ParseJsonTimeseries(item, false);
                 if (ts != null)

@@ -58,7 +58,7 @@ namespace alroVel.Cache
 			this.url = url;
 			// The file name is kept relative so the cache directory can move; Dir turns it into
 			// the full path.
-			_filePath = string.Format( string.Format( "cachefile_{0}.tmp", id ) );
+			_filePath = string.Format( "cachefile_{0}.tmp", id );
 			this.Dir = dir;
 			this.lastChange = DateTime.MinValue;
 		}

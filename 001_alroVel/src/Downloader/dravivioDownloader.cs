@@ -183,7 +183,7 @@ namespace alroVel.Downloader
                     {
                         // ContentLength is the remaining part only; e.g. 300 bytes already on disk
                         // plus 700 sent gives TotalSize 1000. -1 means unknown.
-                        TotalSize = (long)(currentSize + response.ContentLength);
+                        TotalSize = currentSize + response.ContentLength;
                     }
 
                     var responseSegmentedStream = response.GetResponseStream();

@@ -74,7 +74,7 @@ namespace alroVel.Training.FTPTest
             }
 
             if(calculateOk)
-                mainActivity.FTPResult = new dravivioActivityFTPResult() { Success = true, NewValue = newFTPValue, OldValue = (int)user.FTP };
+                mainActivity.FTPResult = new dravivioActivityFTPResult() { Success = true, NewValue = newFTPValue, OldValue = user.FTP };
             else
                 mainActivity.FTPResult = new dravivioActivityFTPResult() { Success = false };
 
