@@ -249,7 +249,7 @@ namespace alroVel.Device.BLE
                 ushort rawSlope = (ushort)(MathHelper.Clamp(resistanceSlope, -200.0, 200.0) * 100.0 + 20000.0);
                 if (lastRawGradeOnSensor != null && (ushort)lastRawGradeOnSensor == rawSlope)
                 {
-                    if (durationSinceLastSend.TotalSeconds > 30f)
+                    if (durationSinceLastSend.TotalSeconds > JetBlackResistanceKeepAliveIntervalInSec)
                     {
                         writeMethod.Invoke(BleApi.GUID_JETBLACK_SERVICE, BleApi.GUID_CHAR_JETBLACK_FAST_CHANGE, dravivioDeviceBLEJetBlack.SimulationModeCommand(resistanceSlope, 0.004, 0.51, 0.0, 1.0), false, true);
                         lastSendResistance = DateTime.Now;
@@ -257,7 +257,7 @@ namespace alroVel.Device.BLE
                 }
                 else
                 {
-                    if (durationSinceLastSend.TotalSeconds > 1f)
+                    if (durationSinceLastSend.TotalSeconds > JetBlackResistanceSetIntervalInSec)
                     {
                         writeMethod.Invoke(BleApi.GUID_JETBLACK_SERVICE, BleApi.GUID_CHAR_JETBLACK_FAST_CHANGE, dravivioDeviceBLEJetBlack.SimulationModeCommand(resistanceSlope, 0.004, 0.51, 0.0, 1.0), false, true);
                         lastSendResistance = DateTime.Now;
@@ -269,7 +269,7 @@ namespace alroVel.Device.BLE
                 ushort rawTargetPower = (ushort)(resistanceWat * 4);
                 if (lastSlowChangeSensorData != null && lastSlowChangeSensorData.RawTargetPower == rawTargetPower)
                 {
-                    if (durationSinceLastSend.TotalSeconds > 30f)
+                    if (durationSinceLastSend.TotalSeconds > JetBlackResistanceKeepAliveIntervalInSec)
                     {
                         writeMethod.Invoke(BleApi.GUID_JETBLACK_SERVICE, BleApi.GUID_CHAR_JETBLACK_SLOW_CHANGE, dravivioDeviceBLEJetBlack.TargetPowerCommand(resistanceWat), false, true);
                         lastSendResistance = DateTime.Now;
@@ -277,7 +277,7 @@ namespace alroVel.Device.BLE
                 }
                 else
                 {
-                    if (durationSinceLastSend.TotalSeconds > 1f)
+                    if (durationSinceLastSend.TotalSeconds > JetBlackResistanceSetIntervalInSec)
                     {
                         writeMethod.Invoke(BleApi.GUID_JETBLACK_SERVICE, BleApi.GUID_CHAR_JETBLACK_SLOW_CHANGE, dravivioDeviceBLEJetBlack.TargetPowerCommand(resistanceWat), false, true);
                         lastSendResistance = DateTime.Now;
