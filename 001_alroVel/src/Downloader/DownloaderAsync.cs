@@ -102,9 +102,9 @@ namespace alroVel.Downloader
 
         private static HttpClient CreateHttpClient()
         {
-            var handler = new HttpClient();
-            handler.DefaultRequestHeaders.UserAgent.ParseAdd(dravivioUserAgentProvider.UserAgent);
-            return handler;
+            var client = new HttpClient();
+            client.DefaultRequestHeaders.UserAgent.ParseAdd(dravivioUserAgentProvider.UserAgent);
+            return client;
         }
 
         private HttpRequestMessage CreateRequest()
