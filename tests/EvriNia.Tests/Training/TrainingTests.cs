@@ -34,7 +34,7 @@ namespace EvriNia.Tests.Training
 
         internal static double Trainer(dravivioUser user, dravivioAttribute attribute)
         {
-            return user.DeviceManager.Trainer.ResistanceControllerDevice.GetCurrectValueByAttribute(attribute).Value;
+            return user.DeviceManager.Trainer.ResistanceControllerDevice.GetCurrentValueByAttribute(attribute).Value;
         }
 
         private static float[] Power(dravivioActivity activity)
@@ -186,7 +186,7 @@ namespace EvriNia.Tests.Training
 
             dravivioTrainingFreeride ride = new dravivioTrainingFreeride()
             {
-                WarmUpDuration = TimeSpan.FromSeconds(5), WarmpUpResistance = 120,
+                WarmUpDuration = TimeSpan.FromSeconds(5), WarmUpResistance = 120,
                 CoolDownDuration = TimeSpan.FromSeconds(5), CoolDownResistance = 90
             };
             List<string> parts = new List<string>();

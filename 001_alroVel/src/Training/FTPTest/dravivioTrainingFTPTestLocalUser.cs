@@ -43,9 +43,9 @@ namespace alroVel.Training.FTPTest
 
         protected override void training_TrainingStarted(dravivioTraining training)
         {
-            if (DeviceContoroller != null)
+            if (DeviceController != null)
             {
-                DeviceContoroller.TrainingDisplayText = ACTIVITY_NAME;
+                DeviceController.TrainingDisplayText = ACTIVITY_NAME;
             }
 
             base.training_TrainingStarted(training);
@@ -74,7 +74,7 @@ namespace alroVel.Training.FTPTest
             }
 
             if(calculateOk)
-                mainActivity.FTPResult = new dravivioActivityFTPResult() { Success = true, NewValue = newFTPValue, OldValue = (int)user.FTP };
+                mainActivity.FTPResult = new dravivioActivityFTPResult() { Success = true, NewValue = newFTPValue, OldValue = user.FTP };
             else
                 mainActivity.FTPResult = new dravivioActivityFTPResult() { Success = false };
 
