@@ -8,9 +8,6 @@ namespace EvriNia.Activities
 {
     public partial class FtpTestResultView : UserControl
     {
-        /// <summary>
-        /// Defined in this file despite its name; it holds only the generated initialisation.
-        /// </summary>
         public FtpTestResultView()
         {
             InitializeComponent();
