@@ -137,7 +137,7 @@ namespace EvriNia.Activities
             this.Work = message.Work;
 
             // this time metric is very simple, only 3.6x the average power is required
-            this.KjPerHr = this.AveragePower * (double)3.6;
+            this.KjPerHr = this.AveragePower * 3.6;
 
             // IF and TSS are taken as given and not derived here.
             this.IF = message.IF;

@@ -131,7 +131,7 @@ namespace EvriNia.Routes.Training
         {
             this.LapCount = message.LapNumber;
             // Duration is treated as seconds; for example 95 gives 1:35.
-            this.LapTime = TimeSpan.FromSeconds((double) message.Lap.Duration);
+            this.LapTime = TimeSpan.FromSeconds(message.Lap.Duration);
             this.AveragePower = message.Lap.Statistic.AttributesStatistics.GetStatisticForAttribute(dravivioAttribute.PWR_RAW).Average;
             this.AverageHeartRate = message.Lap.Statistic.AttributesStatistics.GetStatisticForAttribute(dravivioAttribute.HR_CALC).Average;
             // Converts metres per second to km/h; for example 10 m/s shows as 36.
