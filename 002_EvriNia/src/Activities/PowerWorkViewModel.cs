@@ -69,11 +69,11 @@ namespace EvriNia.Activities
             set { _work = value; NotifyOfPropertyChange("Work"); }
         }
 
-        private double _khPerHr;
+        private double _kjPerHr;
         public double KjPerHr
         {
-            get { return _khPerHr; }
-            set { _khPerHr = value; NotifyOfPropertyChange("KjPerHr"); }
+            get { return _kjPerHr; }
+            set { _kjPerHr = value; NotifyOfPropertyChange("KjPerHr"); }
         }
 
         private double _if;

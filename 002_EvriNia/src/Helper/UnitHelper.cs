@@ -18,7 +18,7 @@ namespace EvriNia.Helper
             LengthM
         }
 
-        public static float ConvertMpsToKpmh(float metresPerSecond)
+        public static float ConvertMpsToKmph(float metresPerSecond)
         {
             return metresPerSecond * 3.6f;
         }

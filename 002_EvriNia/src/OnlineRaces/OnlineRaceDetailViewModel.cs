@@ -263,8 +263,8 @@ namespace EvriNia.OnlineRaces
             }
 
             // The race stores a hash; the entered text is hashed and compared case-insensitively.
-            string passworHash = OpenUriHelper.GetPasswordControlHash(_password);
-            if (String.Equals(_race.Password, passworHash, StringComparison.InvariantCultureIgnoreCase))
+            string passwordHash = OpenUriHelper.GetPasswordControlHash(_password);
+            if (String.Equals(_race.Password, passwordHash, StringComparison.InvariantCultureIgnoreCase))
             {
                 // The field is cleared on every outcome so the typed password does not linger.
                 Password = "";

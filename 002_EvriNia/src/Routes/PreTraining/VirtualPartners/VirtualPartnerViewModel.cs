@@ -33,7 +33,7 @@ namespace EvriNia.Routes.PreTraining.VirtualPartners
         public float AverageSpeed
         {
             // Partner.AverageSpeed is in m/s and is converted here for display.
-            get { return UnitHelper.ConvertMpsToKpmh(Partner.AverageSpeed); }
+            get { return UnitHelper.ConvertMpsToKmph(Partner.AverageSpeed); }
         }
 
         #region IPartnerHolder
