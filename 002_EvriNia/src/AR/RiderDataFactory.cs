@@ -75,8 +75,8 @@ namespace EvriNia.AR
       var samples = new List<VirtualRiderSamples>();
       // Attributes missing from the recording are skipped, so samples can hold fewer than four
       // series, in no fixed position.
-      dravivioAttribute[] a = {dravivioAttribute.POWER, dravivioAttribute.HEART_RATE, dravivioAttribute.GRADIENT, dravivioAttribute.CADENCE};
-      foreach (dravivioAttribute attrib in a)
+      dravivioAttribute[] attributes = {dravivioAttribute.POWER, dravivioAttribute.HEART_RATE, dravivioAttribute.GRADIENT, dravivioAttribute.CADENCE};
+      foreach (dravivioAttribute attrib in attributes)
       {
         VirtualRiderSamples sample = CreateVirtualRiderSamples(act.GetTimeseries(attrib));
         if (sample != null)

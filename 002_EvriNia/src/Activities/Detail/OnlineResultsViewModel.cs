@@ -139,7 +139,7 @@ namespace EvriNia.Activities.Detail
             }
 
             // Rows come out in the order finished, almost-live, then DNF, under the parameter
-            // names dnf and dns.
+            // names almostLive and dnf.
             Results = CreateResultsList(finished, finishedAlmostLive, dnf, first);
         }
 
@@ -147,7 +147,7 @@ namespace EvriNia.Activities.Detail
         /// Rank numbers run on across all three groups without a gap, e.g. 5 finishers and 2 in the
         /// next group give ranks 1 to 7.
         /// </summary>
-        public IEnumerable<RouteResult> CreateResultsList(IEnumerable<dravivioOnlineRider> finished, IEnumerable<dravivioOnlineRider> dnf, IEnumerable<dravivioOnlineRider> dns, dravivioOnlineRider first)
+        public IEnumerable<RouteResult> CreateResultsList(IEnumerable<dravivioOnlineRider> finished, IEnumerable<dravivioOnlineRider> almostLive, IEnumerable<dravivioOnlineRider> dnf, dravivioOnlineRider first)
         {
             var results = new List<RouteResult>();
 
@@ -163,12 +163,12 @@ namespace EvriNia.Activities.Detail
                 }
             }
 
-            foreach (var rider in dnf)
+            foreach (var rider in almostLive)
             {
                 results.Add(new RouteResult(index++, rider.UserAvatarURL, rider.UserCountryCode, rider.UserName, TimeSpan.Zero, TimeSpan.Zero, rider.Status));
             }
 
-            foreach (var rider in dns)
+            foreach (var rider in dnf)
             {
                 results.Add(new RouteResult(index++, rider.UserAvatarURL, rider.UserCountryCode, rider.UserName, TimeSpan.Zero, TimeSpan.Zero, rider.Status));
             }

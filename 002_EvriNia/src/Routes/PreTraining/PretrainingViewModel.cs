@@ -291,8 +291,8 @@ namespace EvriNia.Routes.PreTraining
                 {
                     // AR routes need the AR file before they start. A failed download stops the
                     // start with a retry message.
-                    var arFi = await _routeService.GetOrDownloadARFile(_route);
-                    if (arFi == null)
+                    var arFile = await _routeService.GetOrDownloadARFile(_route);
+                    if (arFile == null)
                     {
 
                         NotificationError(Sydenor.Translations.Routes.arFileDownloadError + " " + Properties.Resources.errInternetTryAgain);
