@@ -74,7 +74,7 @@ namespace EvriNia.Activities
                 .ToArray();
         }
 
-        private void activityManager_ActivityAddedOrRemoved(object sender, EventArgs rec)
+        private void activityManager_ActivityAddedOrRemoved(object sender, EventArgs e)
         {
             // The whole list is rebuilt on either event, since a removal can bring an older ride
             // into the top twenty.

@@ -36,7 +36,7 @@ namespace EvriNia.Activities.Detail
 
         public const string ONLINE_RESULTS = "onlineResults";
         
-        private bool _ratinEnabled;
+        private bool _ratingEnabled;
 
         private bool _fromRouteTraining;
 
@@ -59,10 +59,10 @@ namespace EvriNia.Activities.Detail
 
         public bool RatingEnabled
         {
-            get => _ratinEnabled;
+            get => _ratingEnabled;
             set
             {
-                _ratinEnabled = value;
+                _ratingEnabled = value;
                 NotifyOfPropertyChange();
             }
         }
