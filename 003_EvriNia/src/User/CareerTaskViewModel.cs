@@ -124,7 +124,7 @@ namespace EvriNia.User
 
 			// Value is metres; it is converted to the rider's units and rounded up, so a converted
 			// 328.08 shows as 329.
-			value = (int)System.Math.Ceiling((double)UnitHelper.ConvertUnitFromMetric(UnitHelper.Quantity.LengthM, value, _unitSystem));
+			value = (int)System.Math.Ceiling(UnitHelper.ConvertUnitFromMetric(UnitHelper.Quantity.LengthM, value, _unitSystem));
 
 			if (desc != null)
 				desc = VALUE_PLACEHOLDER.Replace(desc, value + UnitHelper.GetUnitSymbol(UnitHelper.Quantity.LengthM, _unitSystem));
