@@ -123,7 +123,7 @@ namespace alroVel.Activity
         /// <summary>
         /// Shorter than 30 seconds.
         /// </summary>
-        public bool IsDurationBellowMin()
+        public bool IsDurationBelowMin()
         {
             return AnyDuration.TotalSeconds < 30;
         }

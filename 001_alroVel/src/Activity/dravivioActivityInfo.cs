@@ -66,7 +66,7 @@ namespace alroVel.Activity
         /// Check if activity duration is shorter than 30 seconds.
         /// </summary>
         /// <returns>True if duration is below minimum.</returns>
-        public bool IsDurationBellowMin()
+        public bool IsDurationBelowMin()
         {
             // The threshold of 30 is in seconds.
             return DurationPrecise < 30;

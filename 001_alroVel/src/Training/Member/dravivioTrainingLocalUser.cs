@@ -685,7 +685,7 @@ namespace alroVel.Training.Member
             if (currentLap != null)
                 UpdateCurrentLap(false);
 
-            if (mainActivity != null && training.IsStarted && !mainActivity.IsDurationBellowMin() && !trainer.IsMock)
+            if (mainActivity != null && training.IsStarted && !mainActivity.IsDurationBelowMin() && !trainer.IsMock)
             {
                 TimeSpan nextBackupTimeSpan = DateTime.Now.Subtract(_lastSaveTime);
                 // A negative gap, after a clock change backwards, also triggers a save so the
@@ -857,7 +857,7 @@ namespace alroVel.Training.Member
 
             // Too short sessions, mock trainers and rides with no power above 10 W are deleted and
             // not saved.
-            if (activity.IsDurationBellowMin() || trainer.IsMock || !hasPowerStat || powerStat.Max < 10)
+            if (activity.IsDurationBelowMin() || trainer.IsMock || !hasPowerStat || powerStat.Max < 10)
             {
                 DeleteActivity(activity);
                 return false;
