@@ -138,8 +138,7 @@ namespace EvriNia.Activities.Detail
                 UserResult = new RouteResult(rank, avatar, country, userName, time, delta, rider.Status);
             }
 
-            // Rows come out in the order finished, almost-live, then DNF, under the parameter
-            // names almostLive and dnf.
+            // Rows come out in the order finished, almost-live, then DNF.
             Results = CreateResultsList(finished, finishedAlmostLive, dnf, first);
         }
 
